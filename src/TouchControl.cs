@@ -117,7 +117,7 @@ public class TouchControl : MonoBehaviour
     /// The first touch picks the main axis, checking up and down before left and right. The second
     /// touch can only add the other axis, and a second touch alone gives (0, 0).
     /// </summary>
-    public static Vector2 GetHVBasedOnTouch(bool discrete)
+    public static Vector2 GetHVBasedOnTouch(bool discrete = false)
     {
         int h = 0;
         int v = 0;
