@@ -2427,6 +2427,9 @@ public class Main : MonoBehaviour {
 	/// </summary>
 	bool IsButtonPressed(Vector2 ButtonSize, Vector2 ButtonPosition, bool CurrentPressing = false)
 	{
+		// A screen already changed by another button this frame takes no more presses, so a tap
+		// on Repeat or Home is not read again by the button that takes its place.
+		if(CurrentScreen != LastScreen) return false;
 		if((IsPointInButtonDimensions(TouchPosition, ButtonSize, ButtonPosition) && ((!CurrentPressing && ((Input.touchCount >= 1 && Input.GetTouch(0).phase == TouchPhase.Ended) || Input.GetMouseButtonUp(0))) || (CurrentPressing && ((Input.touchCount >= 1 && Input.GetTouch(0).phase == TouchPhase.Stationary) || Input.GetMouseButton(0))))) || (IsPointInButtonDimensions(Touch2Position, ButtonSize, ButtonPosition) && ((!CurrentPressing && ((Input.touchCount >= 1 && Input.GetTouch(1).phase == TouchPhase.Ended) || Input.GetMouseButtonUp(0))) || (CurrentPressing && ((Input.touchCount >= 1 && Input.GetTouch(1).phase == TouchPhase.Stationary) || Input.GetMouseButton(0))))))
 		{
 			return true;

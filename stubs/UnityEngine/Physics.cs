@@ -163,7 +163,7 @@ namespace UnityEngine
         public float drag;
         public float angularDrag = 0.05f;
         public bool useGravity = true;
-        public bool isKinematic;
+        bool kinematic;
         public bool useConeFriction;
         public RigidbodyInterpolation interpolation;
         public RigidbodyConstraints constraints;
@@ -171,10 +171,21 @@ namespace UnityEngine
         public Vector3 angularVelocity;
         public Vector3 centerOfMass;
 
+        // A kinematic body keeps no velocity.
+        public bool isKinematic
+        {
+            get { return kinematic; }
+            set
+            {
+                kinematic = value;
+                if (value) velocity = angularVelocity = Vector3.zero;
+            }
+        }
+
         // One fixed step: no forces, only the velocities carried over.
         internal void Step(float dt)
         {
-            if (isKinematic) return;
+            if (kinematic) return;
             transform.position += velocity * dt;
             if (angularVelocity != Vector3.zero)
             {
