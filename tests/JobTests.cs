@@ -120,7 +120,6 @@ public class JobTests
     {
         Play.Start();
         Play.ToRace();
-        Play.Frames(1);
         Transform up = TouchControl.TouchButton[(int)TouchControl.Part.ArrowUp].bTransform;
         Transform right = TouchControl.TouchButton[(int)TouchControl.Part.ArrowRight].bTransform;
         Rect u = Play.Place(up), r = Play.Place(right);
@@ -231,7 +230,6 @@ public class JobTests
         string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
         Play.Start(RuntimePlatform.LinuxPlayer, prefs);
         Play.ToRace(4);
-        Play.Frames(1);
         while (Player.CarPassedCheckPointsCount < Main.CheckPointsCount - 1) Play.ReachNextCheckPoint();
         Assert.True(Main.FinishFlag.gameObject.activeSelf);
         // A tie on checkpoints goes to the player.
@@ -291,7 +289,6 @@ public class JobTests
     {
         Play.Start();
         Play.ToRace();
-        Play.Frames(1);
         Transform car = Player.cTransform;
         car.position += new Vector3(0f, 5f, 0f);
         car.eulerAngles = new Vector3(0f, car.eulerAngles.y, 90f);

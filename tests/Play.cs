@@ -102,16 +102,17 @@ static class Play
         Tap(new Vector2(r.x, r.y));
     }
 
-    // From the main menu to a started race (after Go) on the given track.
+    // From the main menu to a started race (after Go, with its screen shown) on the given track.
     public static void ToRace(int track = 1)
     {
         TapOn(Main.RacePlayButtonTransform);
         TapOn(Main.RacePlayButtonTransform);
-        for (int i = 1; i < track; i++) TapOn(Main.RightButtonTransform);
+        while (Main.Seed + 1 != track) TapOn(Main.RightButtonTransform);
         TapOn(Main.RacePlayButtonTransform);
         TapOn(Main.RacePlayButtonTransform);
         TapOn(Main.GoButtonTransform);
         Assert.Equal(Main.MenuScreens.Race, Main.CurrentScreen);
+        Frames(1);
     }
 
     // Sets the player's car at its next checkpoint, as if it had been driven there.
