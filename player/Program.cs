@@ -62,8 +62,8 @@ static class Program
     static void Touches(string[] p, int at, TouchPhase phase)
     {
         List<Touch> t = new List<Touch>();
-        t.Add(new Touch { fingerId = 0, phase = phase, position = new Vector2(F(p[at]) * Screen.width, F(p[at + 1]) * Screen.height) });
-        if (p.Length >= 6) t.Add(new Touch { fingerId = 1, phase = phase, position = new Vector2(F(p[4]) * Screen.width, F(p[5]) * Screen.height) });
+        t.Add(new Touch { phase = phase, position = new Vector2(F(p[at]) * Screen.width, F(p[at + 1]) * Screen.height) });
+        if (p.Length >= 6) t.Add(new Touch { phase = phase, position = new Vector2(F(p[4]) * Screen.width, F(p[5]) * Screen.height) });
         Input.SetTouches(t.ToArray());
     }
 

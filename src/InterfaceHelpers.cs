@@ -7,12 +7,6 @@ using UnityEngine;
 /// </summary>
 public class InterfaceHelpers : MonoBehaviour
 {
-    /// <summary>
-    /// Distance ahead of the interface camera for planes placed without one. The touch arrows
-    /// pass 25, so they stand behind the other planes.
-    /// </summary>
-    public static float PlaneDepth = 10f;
-
     public static GameObject InstantiateInterfacePlane(string name)
     {
         GameObject plane = new GameObject(name);
@@ -22,12 +16,12 @@ public class InterfaceHelpers : MonoBehaviour
         return plane;
     }
 
-    public static void UpdateInterfacePlane(Transform t, Vector2 position, Vector2 size, float depth = -1f)
+    /// <summary>
+    /// depth is the distance ahead of the camera; the touch arrows pass 25, so they stand behind
+    /// the other planes.
+    /// </summary>
+    public static void UpdateInterfacePlane(Transform t, Vector2 position, Vector2 size, float depth = 10f)
     {
-        if(depth < 0f)
-        {
-            depth = PlaneDepth;
-        }
         Transform c = Main.InterfaceCamera.transform;
         // The orthographic view is orthographicSize * 2 high and ResolutionAspect times that wide.
         float h = Main.InterfaceCamera.orthographicSize * 2f;

@@ -351,4 +351,21 @@ public class JobTests
             Assert.Equal(heights[i], Main.GetTerrainHeightAtPoint(p), 3);
         }
     }
+
+    [Fact]
+    public void HelperCallsMakeTextAndSaveATexture()
+    {
+        string folder = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(folder, "Assets/Resources"));
+        Play.Fresh(folder);
+        Texture2D t = TextureHelpers.InstantiateTextureColorFilled(4, TextureFormat.RGBA32, new Color32(10, 20, 30, 255));
+        Color32[] c = t.GetPixels32();
+        c[1] = new Color32(200, 0, 0, 255);
+        t.SetPixels32(c);
+        t = TextureHelpers.ScaleTexture(TextureHelpers.GetMirroredTexture(t, new Vector2(1f, 0f)), 2, 2);
+        TextureHelpers.SaveTextureToFile(t, "Resources/Saved.png");
+        Color32[] saved = ((Texture2D)Resources.Load("Saved")).GetPixels32();
+        Assert.Equal(new Color32(10, 20, 30, 255), saved[0]);
+        Assert.Equal(new Color32(200, 0, 0, 255), saved[1]);
+    }
 }

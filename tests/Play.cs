@@ -62,7 +62,7 @@ static class Play
     public static void Touches(TouchPhase phase, params Vector2[] at)
     {
         Touch[] t = new Touch[at.Length];
-        for (int i = 0; i < at.Length; i++) t[i] = new Touch { fingerId = i, phase = phase, position = new Vector2(at[i].x * Screen.width, at[i].y * Screen.height) };
+        for (int i = 0; i < at.Length; i++) t[i] = new Touch { phase = phase, position = new Vector2(at[i].x * Screen.width, at[i].y * Screen.height) };
         Input.SetTouches(t);
     }
 

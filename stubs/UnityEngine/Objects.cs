@@ -66,7 +66,6 @@ namespace UnityEngine
         public Transform transform { get { return (Transform)components[0]; } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
         {
@@ -156,8 +155,6 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
         public Renderer renderer { get { return gameObject.renderer; } }
         public Collider collider { get { return gameObject.collider; } }
-        public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public new string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
         public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }

@@ -196,12 +196,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // Tries every active mesh collider; the nearest hit wins.
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-        {
-            return Raycast(ray, out hitInfo, distance, null);
-        }
-
+        // Tries every active mesh collider but those on the ignored body; the nearest hit wins.
         internal static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, Rigidbody ignored)
         {
             hitInfo = new RaycastHit();

@@ -214,9 +214,7 @@ namespace UnityEngine
         public Texture mainTexture { get { return Get<Texture>("_MainTex", null); } set { props["_MainTex"] = value; } }
         public Vector2 mainTextureOffset { get { return Get("_MainTex_Offset", Vector2.zero); } set { props["_MainTex_Offset"] = value; } }
         public void SetFloat(string n, float v) { props[n] = v; }
-        public float GetFloat(string n) { return Get(n, 0f); }
         public void SetVector(string n, Vector4 v) { props[n] = v; }
-        public Vector4 GetVector(string n) { return Get(n, Vector4.zero); }
         public void SetTextureScale(string n, Vector2 v) { props[n + "_Scale"] = v; }
 
         internal override Object Copy() { return new Material(this); }
@@ -256,7 +254,6 @@ namespace UnityEngine
             if (colors.Length != pixels.Length) throw new ArgumentException("SetPixels32 called with invalid number of pixels in the array");
             Array.Copy(colors, pixels, colors.Length);
         }
-        public Color GetPixel(int x, int y) { return pixels[y * w + x]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
@@ -303,7 +300,6 @@ namespace UnityEngine
         public float farClipPlane = 1000f;
         public float fieldOfView = 60f;
         public Color backgroundColor;
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         // The first enabled, active camera tagged MainCamera.
         public static Camera main

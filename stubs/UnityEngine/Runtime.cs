@@ -16,7 +16,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -75,8 +74,7 @@ namespace UnityEngine
             get { return current; }
             set { current = value; generator = new System.Random(value); }
         }
-        public static float value { get { return (float)generator.NextDouble(); } }
-        public static float Range(float min, float max) { return min + (max - min) * value; }
+        public static float Range(float min, float max) { return min + (max - min) * (float)generator.NextDouble(); }
         public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
         public static Vector3 onUnitSphere
         {
