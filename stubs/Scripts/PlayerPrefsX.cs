@@ -1,5 +1,6 @@
-// Stand-in for the player-prefs extension helper: keeps a float array in PlayerPrefs as one
-// string, each value in round-trip invariant form ("Infinity" included), separated by '|'.
+// Replacement for the third-party PlayerPrefsX script, written from its callers: keeps a float
+// array in PlayerPrefs as one string, each value in round-trip invariant form ("Infinity"
+// included), separated by '|'.
 using UnityEngine;
 using System.Globalization;
 

@@ -1,5 +1,6 @@
-// Stand-in for the spline trail renderer package: builds a flat ribbon mesh along a
-// Catmull-Rom curve through the added knots, one quad per segment of equal arc length.
+// Replacement for the third-party SplineTrailRenderer script, written from its callers: builds
+// a flat ribbon mesh along a Catmull-Rom curve through the added knots, one quad per segment of
+// equal arc length.
 using UnityEngine;
 using System.Collections.Generic;
 

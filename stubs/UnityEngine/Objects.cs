@@ -310,6 +310,7 @@ namespace UnityEngine
             LayerMask.Layers = null;
             PlayerPrefs.Values = null;
             Time.timeScale = 1f;
+            Random.seed = 0;
             Application.QuitRequested = false;
             Input.Clear();
             FrameCount = 0;
