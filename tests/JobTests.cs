@@ -100,6 +100,8 @@ public class JobTests
         Input.SetAxis("Horizontal", 1f);
         Play.Frames(20);
         Assert.InRange(Mathf.DeltaAngle(yaw, Player.cTransform.eulerAngles.y), 5f, 90f);
+        // The front wheels turn with the steering.
+        Assert.Equal(30f, Mathf.DeltaAngle(0f, Player.Brake[1].localEulerAngles.y), 2);
         Input.SetAxis("Horizontal", 0f);
         Input.SetAxis("Vertical", 0f);
         Play.Frames(100);
