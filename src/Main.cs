@@ -2684,6 +2684,7 @@ public class Main : MonoBehaviour {
 				else if(CurrentScreen == MenuScreens.CarChoosing)
 				{
 					CurrentScreen = MenuScreens.RaceChoosing;
+					ShowBestPlayerTimeInRaceChoosingMenu();
 				}
 				else if(CurrentScreen == MenuScreens.RaceChoosing)
 				{

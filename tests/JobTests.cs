@@ -45,7 +45,7 @@ public class JobTests
     {
         string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
         float[] times = Enumerable.Repeat(Mathf.Infinity, Main.SeedsCount).ToArray();
-        times[98] = 75f;
+        times[0] = 75f;
         Play.Fresh(null, prefs);
         PlayerPrefsX.SetFloatArray(Main.PlayerTimeKey, times);
         Play.Start(RuntimePlatform.LinuxPlayer, prefs);
@@ -53,16 +53,16 @@ public class JobTests
         Play.TapOn(Main.RacePlayButtonTransform);
         Play.Frames(1);
         Assert.True(Play.Shown(Main.SeedTextPlane.tPlane) && Play.Shown(Main.RaceChooseTextPlane.tPlane));
-        Assert.False(Play.Shown(Main.FinishTextLineTextPlane[2].tPlane));
+        Assert.True(Play.Shown(Main.FinishTextLineTextPlane[2].tPlane));
+        Assert.Equal("Best Time:1:15", Main.FinishTextLine[2]);
         Play.TapOn(Main.LeftButtonTransform);
         Assert.Equal(99, Main.Seed);
+        Assert.False(Play.Shown(Main.FinishTextLineTextPlane[2].tPlane));
         // Held for 0.5 s: a step every 0.2 s, then one more as the touch ends.
         Play.Hold(25, new Vector2(Play.Place(Main.LeftButtonTransform).x, 0.5f));
         Assert.Equal(96, Main.Seed);
-        Play.TapOn(Main.RightButtonTransform);
-        Play.TapOn(Main.RightButtonTransform);
-        Assert.Equal(98, Main.Seed);
-        Assert.Equal("Best Time:1:15", Main.FinishTextLine[2]);
+        for (int i = 0; i < 4; i++) Play.TapOn(Main.RightButtonTransform);
+        Assert.Equal(0, Main.Seed);
         Assert.True(Play.Shown(Main.FinishTextLineTextPlane[2].tPlane));
     }
 
