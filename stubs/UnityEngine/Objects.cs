@@ -54,7 +54,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public bool isStatic;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
