@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 
 public class Helpers : MonoBehaviour {
 		
@@ -78,9 +79,11 @@ public class Helpers : MonoBehaviour {
 		}
 		
 		public static Quaternion SlowlySetDiagonally(Quaternion c, Quaternion n, float step) {
-				// Works on Euler angles in 0..360, so crossing the 0/360 seam goes the long way
-				// round. Example: 350 to 10 sweeps back through 180.
-				c = Quaternion.Euler(SlowlySetDiagonally(c.eulerAngles, n.eulerAngles, step));
+				// Works on Euler angles, each target taken on the near side of the 0/360 seam.
+				// Example: 350 to 10 turns 20 degrees through 0.
+				Vector3 ce = c.eulerAngles;
+				Vector3 ne = ce + new Vector3(Mathf.DeltaAngle(ce.x, n.eulerAngles.x), Mathf.DeltaAngle(ce.y, n.eulerAngles.y), Mathf.DeltaAngle(ce.z, n.eulerAngles.z));
+				c = Quaternion.Euler(SlowlySetDiagonally(ce, ne, step));
 				return c;
 		}
 		
@@ -112,16 +115,16 @@ public class Helpers : MonoBehaviour {
 				sb.Append("g ").Append(meshName).Append("\n");
 				foreach(Vector3 v in m.vertices) {
 					   // Negates X to turn Unity's left-handed space into the right-handed
-					   // convention usually used by OBJ files.
-					   sb.Append(string.Format("v {0} {1} {2}\n",-v.x,v.y,v.z));
+					   // convention usually used by OBJ files; normals and face order follow.
+					   sb.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2}\n",-v.x,v.y,v.z));
 				}
 				sb.Append("\n");
 				foreach(Vector3 v in m.normals) {
-					   sb.Append(string.Format("vn {0} {1} {2}\n",v.x,v.y,v.z));
+					   sb.Append(string.Format(CultureInfo.InvariantCulture, "vn {0} {1} {2}\n",-v.x,v.y,v.z));
 				}
 				sb.Append("\n");
 				foreach(Vector3 v in m.uv) {
-					   sb.Append(string.Format("vt {0} {1}\n",v.x,v.y));
+					   sb.Append(string.Format(CultureInfo.InvariantCulture, "vt {0} {1}\n",v.x,v.y));
 				}
 				for (int material=0; material < m.subMeshCount; material ++) {
 					   sb.Append("\n");
@@ -133,9 +136,9 @@ public class Helpers : MonoBehaviour {
 					   int[] triangles = m.GetTriangles(material);
 					   for (int i=0;i<triangles.Length;i+=3) {
 						  // OBJ indices are 1-based. Vertex, UV and normal share one index because
-						  // Unity stores them per vertex.
+						  // Unity stores them per vertex. The order is reversed, as X is mirrored.
 						  sb.Append(string.Format("f {0}/{0}/{0} {1}/{1}/{1} {2}/{2}/{2}\n",
-						   triangles[i]+1, triangles[i+1]+1, triangles[i+2]+1));
+						   triangles[i]+1, triangles[i+2]+1, triangles[i+1]+1));
 					   }
 				}
 				return sb.ToString();
@@ -340,10 +343,16 @@ public class Helpers : MonoBehaviour {
 				for(i =0; i < nTotalMeshes; i++) {
 						combine[i].mesh = meshFilters[i].sharedMesh;
 						combine[i].transform = meshFilters[i].transform.localToWorldMatrix;
-						// Destroys each source object right after its mesh and matrix are read. If
-						// the root itself has a MeshFilter it is among these, so the root
-						// GameObject is destroyed too.
-						Object.DestroyImmediate(meshFilters[i].gameObject);
+				}
+				
+				// Sources are destroyed once all are read: a parent takes its nested mesh objects
+				// with it, and the root loses only its own MeshFilter.
+				for(i =0; i < nTotalMeshes; i++) {
+						if(meshFilters[i] == null) continue;
+						if(meshFilters[i].gameObject == go)
+								Object.DestroyImmediate(meshFilters[i]);
+						else
+								Object.DestroyImmediate(meshFilters[i].gameObject);
 				}
 				
 				// AddComponent runs after the source filters are gone, so this new filter is never
@@ -370,10 +379,12 @@ public class Helpers : MonoBehaviour {
 				bool isFirstValid = true;
 				Bounds bounds = new Bounds();
 				
-				// OnlyEnabledRenderers is not consulted, so every renderer counts. Starts from the
-				// first renderer's bounds so the origin of an empty Bounds is not pulled in. An
+				// With OnlyEnabledRenderers, disabled renderers are left out. Starts from the first
+				// counted renderer's bounds so the origin of an empty Bounds is not pulled in. An
 				// empty array returns zero-size bounds at the origin.
 				foreach (Renderer gRenderer in gRenderers) {
+						if (OnlyEnabledRenderers && !gRenderer.enabled)
+								continue;
 						Bounds tmpBounds = gRenderer.bounds;
 				
 						if (isFirstValid) {
@@ -522,6 +533,7 @@ public class Helpers : MonoBehaviour {
 				instantiatedPlane.vertices = vertices;
 				instantiatedPlane.uv = uv;
 				instantiatedPlane.triangles = triangles;
+				instantiatedPlane.RecalculateNormals();
 		
 				return instantiatedPlane;
 		}
@@ -580,11 +592,9 @@ public class Helpers : MonoBehaviour {
 		}
 		public static List<int> FindAllIndex<T>(List<T> container, System.Predicate<T> match) {
 				List<int> ret = new List<int>();
-				List<T> match_elements = container.FindAll(match); 
-				foreach (T tmp in match_elements) {
-						// IndexOf returns the first equal element, so duplicates all report the
-						// same index.
-						ret.Add(container.IndexOf(tmp));
+				for (int i = 0; i < container.Count; i++) {
+						if (match(container[i]))
+								ret.Add(i);
 				}
 				return ret;
 		}
@@ -599,9 +609,11 @@ public class Helpers : MonoBehaviour {
 				// was captured before, so the corners still get the real rotation.
 				g.transform.rotation = Quaternion.identity;
 				
-				// bounds.extents is in world units and is then passed through tm, which scales
-				// again. This is exact only at unit scale.
-				Vector3 ext = g.collider.bounds.extents;
+				// bounds are in world units, so centre and extents are taken back to local space
+				// for tm to scale once, and the centre's offset from the pivot goes into tm.
+				Vector3 cen = g.transform.InverseTransformPoint(g.collider.bounds.center);
+				Vector3 ext = g.transform.InverseTransformPoint(g.collider.bounds.max) - cen;
+				tm = tm * Matrix4x4.TRS(cen, Quaternion.identity, Vector3.one);
 				
 				vec[0] = tm.MultiplyPoint3x4(ext);
 				vec[1] = tm.MultiplyPoint3x4(new Vector3(-ext.x, ext.y, ext.z));

@@ -490,6 +490,7 @@ public class Main : MonoBehaviour {
                 {
                     // have to create new meshes for the colliders as you can't move the verticies of the colliders for some reason
 
+                    Mesh oldMesh = Car[CarNumber].DeformColliders[i].sharedMesh;
                     Mesh mesh = new Mesh();
                     mesh.MarkDynamic();
 
@@ -505,6 +506,8 @@ public class Main : MonoBehaviour {
                     // Assigning sharedMesh recomputes the rigidbody's centre of mass, hence the
                     // save and restore around this loop.
                     Car[CarNumber].DeformColliders[i].sharedMesh = mesh;
+                    // The mesh made by the previous hit is released; the shared asset is kept.
+                    if(oldMesh != BaseCarBodyColliderMesh) Destroy(oldMesh);
                 }
 
                 // restore center of mass
@@ -1795,6 +1798,7 @@ public class Main : MonoBehaviour {
         // Infinity marks each track as having no best time yet.
         if (!PlayerPrefs.HasKey(PlayerTimeKey) || (PlayerTime.Length != SeedsCount))
         {
+            PlayerTime = new float[SeedsCount];
             for (int i = 0; i < PlayerTime.Length; i++) { PlayerTime[i] = Mathf.Infinity; }
         }
 
@@ -2555,8 +2559,16 @@ public class Main : MonoBehaviour {
 				if(LeftButtonTime > 0.2f)
 				{
 					LeftButtonTime = 0f;
-					int gh = Seed - 1;
-					UpdateRaceChoosingSeedNumber(gh);
+					if(CurrentScreen == MenuScreens.CarChoosing)
+					{
+						int gg = Car0MaterialNumber - 1;
+						UpdateCarChoosingCarMaterialNumber(gg);
+					}
+					else
+					{
+						int gh = Seed - 1;
+						UpdateRaceChoosingSeedNumber(gh);
+					}
 				}
 			}
 			
@@ -2595,8 +2607,16 @@ public class Main : MonoBehaviour {
 				if(RightButtonTime > 0.2f)
 				{
 					RightButtonTime = 0f;
-					int gh = Seed + 1;
-					UpdateRaceChoosingSeedNumber(gh);
+					if(CurrentScreen == MenuScreens.CarChoosing)
+					{
+						int gg = Car0MaterialNumber + 1;
+						UpdateCarChoosingCarMaterialNumber(gg);
+					}
+					else
+					{
+						int gh = Seed + 1;
+						UpdateRaceChoosingSeedNumber(gh);
+					}
 				}
 			}
 			
@@ -2953,14 +2973,14 @@ public class Main : MonoBehaviour {
 	                {
 	                    int i1 = i + tri;
 	                    // Six indices per grid cell: two triangles sharing the diagonal from i to
-	                    // i + TRs + 1.
+	                    // i + TRs + 1, clockwise from above so the ground faces up.
 	                    int j = (z * trCn + x) * 6;
-	                    tr[j + 2] = i;
+	                    tr[j] = i;
 	                    tr[j + 1] = i + TRs;
-	                    tr[j] = i1;
-	                    tr[j + 5] = i + 1;
+	                    tr[j + 2] = i1;
+	                    tr[j + 3] = i + 1;
 	                    tr[j + 4] = i;
-	                    tr[j + 3] = i1;
+	                    tr[j + 5] = i1;
 	                }
 	                TerrainBasePointHeight.Add(pyi);
 	            }

@@ -101,10 +101,10 @@ public class TextToTexture : MonoBehaviour
                     }
                 }
             }
-            // Two pixel margin: with opaque columns 5..30, x moves by 3 and width becomes 34.
+            // Two pixel margin: with opaque columns 5..30, x moves by 3 and width becomes 29.
             // Height is measured up from the unchanged cell bottom.
             int ccg = 2;
-            symbolRect.width = (float)(minXp + ccg * 2);
+            symbolRect.width = (float)(minXp - minXr + ccg * 2);
             symbolRect.x += minXr - ccg;
             if(symbolRect.x < 0f)
             {
@@ -142,6 +142,7 @@ public class TextToTexture : MonoBehaviour
         for(int t = 0; t < Text.Length; t++)
         {
             int snumber = GetSymbolNumber(Text[t].ToString());
+            if(snumber < 0) snumber = GetSymbolNumber(" ");
             Rect symbolRect = Main.SymbolRect[snumber];
             int rw = (int)symbolRect.width;
             int rh = (int)symbolRect.height;
@@ -272,6 +273,8 @@ public class TextToTexture : MonoBehaviour
         for(int s = 0; s < Text.Length; s++)
         {
             int fn = GetSymbolNumber(Text[s].ToString());
+            // A character the font lacks is drawn as a space.
+            if(fn < 0) fn = GetSymbolNumber(" ");
             symbolRect[s] = Main.SymbolRect[fn];
             totalSymbolsSize += new Vector2(symbolRect[s].width, 0);
             if(totalSymbolsSize.y < symbolRect[s].height)
@@ -304,6 +307,7 @@ public class TextToTexture : MonoBehaviour
             Rect textureRect = new Rect((int)(poffset.x + xFormer), (int)poffset.y, 
                 symbolRect[s].width, symbolRect[s].height);
             int snumber = GetSymbolNumber(Text[s].ToString());
+            if(snumber < 0) snumber = GetSymbolNumber(" ");
             Color32[] cs = Main.SymbolColors[snumber];
             if(ta == TextAnchor.LowerCenter 
                 || ta == TextAnchor.LowerLeft

@@ -136,11 +136,12 @@ public class TextureHelpers : MonoBehaviour
 
     public static Color32 LerpColors(Color32 c1, Color32 c2, float k)
     {
-        Color32 d12 = new Color32(
-                (byte)(c2.r - c1.r),
-                (byte)(c2.g - c1.g),
-                (byte)(c2.b - c1.b),
-                (byte)(c2.a - c1.a)
+        // Float differences keep their sign; a byte would wrap when a channel goes down.
+        Color d12 = new Color(
+                c2.r - c1.r,
+                c2.g - c1.g,
+                c2.b - c1.b,
+                c2.a - c1.a
                 );
         Color32 RealColor = new Color32(
                 (byte)(c1.r + d12.r * k),

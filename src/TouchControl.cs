@@ -60,6 +60,8 @@ public class TouchControl : MonoBehaviour
             Resources.Load("Textures/ArrowButtonRight") as Texture2D;
         TouchButton[(int)Part.ArrowLeft].bTransform.renderer.material.mainTexture =
             Resources.Load("Textures/ArrowButtonLeft") as Texture2D;
+        // Shown only once UpdateActiveness finds a race, as tLastEnabled records.
+        tTransform.gameObject.SetActive(tLastEnabled);
         Main.TouchControlInstantiated = true;
     }
 

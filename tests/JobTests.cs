@@ -38,6 +38,10 @@ public class JobTests
         Play.TapOn(Main.RightButtonTransform);
         Assert.Equal(1, Main.Car0MaterialNumber);
         Assert.Equal("SubaruImprezaWRC", Player.CarBody.renderer.sharedMaterial.name);
+        // Held, the left button steps the colour too, and leaves the track alone.
+        Play.Hold(25, new Vector2(Play.Place(Main.LeftButtonTransform).x, 0.5f));
+        Assert.Equal(4, Main.Car0MaterialNumber);
+        Assert.Equal(0, Main.Seed);
     }
 
     [Fact]
@@ -264,6 +268,12 @@ public class JobTests
         Play.Start(RuntimePlatform.LinuxPlayer, prefs);
         Assert.Equal(best, Main.PlayerTime[3]);
         Assert.Equal(Mathf.Infinity, Main.PlayerTime[2]);
+
+        // A saved array of another length starts over with one blank time a track.
+        PlayerPrefsX.SetFloatArray(Main.PlayerTimeKey, new[] { 75f });
+        Play.Start(RuntimePlatform.LinuxPlayer, prefs);
+        Assert.Equal(Main.SeedsCount, Main.PlayerTime.Length);
+        Assert.Equal(Mathf.Infinity, Main.PlayerTime[99]);
     }
 
     [Fact]
@@ -284,6 +294,10 @@ public class JobTests
         for (int i = 0; i < original.Length; i++) Assert.True((dented[i] - original[i]).magnitude <= Player.maxDeform + 1e-4f);
         Assert.NotSame(oldCollider, collider.sharedMesh);
         Assert.True((collider.sharedMesh.vertices[0] - oldCollider.vertices[0]).magnitude > 0.1f);
+        // Each hit's collider mesh is released at the next; the shared asset stays.
+        Mesh made = collider.sharedMesh;
+        Play.Frames(1);
+        Assert.True(made == null && oldCollider != null);
     }
 
     [Fact]
@@ -341,12 +355,14 @@ public class JobTests
         File.WriteAllText(Path.Combine(folder, "Assets/Resources/Materials/Ground.mat"), "");
         Play.Fresh(folder);
         Main.InstantiateTerrain(false);
+        // The made ground faces up: a ray from above meets it at the made height.
+        float step = Main.GetTerrainSquareSize();
+        Assert.Equal(Main.TerrainBasePointHeight[34], Main.GetTerrainHeightAtPoint(new Vector3(step - Main.TerrainSizeHalf, 0f, step - Main.TerrainSizeHalf)), 3);
         string obj = File.ReadAllText(Path.Combine(folder, "Assets/Resources/Meshes/Terrain.obj"));
         Assert.Equal(33 * 33, obj.Split('\n').Count(l => l.StartsWith("v ")));
         float[] heights = Main.TerrainBasePointHeight.ToArray();
         Play.Fresh(folder);
         Main.InstantiateTerrain(true);
-        float step = Main.GetTerrainSquareSize();
         foreach (int i in new[] { 0, 34, 500, 33 * 33 - 1 })
         {
             Vector3 p = new Vector3((i % 33) * step - Main.TerrainSizeHalf, 0f, (i / 33) * step - Main.TerrainSizeHalf);

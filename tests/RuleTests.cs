@@ -1,6 +1,7 @@
 // Rules the game's jobs rest on: map squares, hit tests, touch steering, race spline points,
 // imposter LODs, glyph layout, pixel helpers and small helpers. Expected values are worked by hand.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -165,7 +166,7 @@ public class RuleTests
     public void GlyphRectIsTrimmedToItsOpaquePixels()
     {
         FontSheet();
-        Assert.Equal(new Rect(156f, 357f, 34f, 24f), TextToTexture.GetSymbolRect(23));
+        Assert.Equal(new Rect(156f, 357f, 29f, 24f), TextToTexture.GetSymbolRect(23));
         Rect space = TextToTexture.GetSymbolRect(94);
         Assert.Equal(new Vector2(204f, 0f), new Vector2(space.x, space.y));
         Assert.Equal(51f * 0.178f, space.width, 4);
@@ -183,14 +184,17 @@ public class RuleTests
             Main.SymbolColors[i] = TextToTexture.GetSymbolColors(i);
         }
         Texture2D t = TextToTexture.InstantiateTextTexture("8", 128, TextAnchor.MiddleCenter);
-        // The 34x24 glyph goes at (64-17, 64-12) = (47, 52); its opaque block starts 2 right, 3 up.
+        // The 29x24 glyph goes at (64-14.5, 64-12) = (49, 52); its opaque block starts 2 right, 3 up.
         Color32[] px = t.GetPixels32();
         List<int> opaque = Enumerable.Range(0, px.Length).Where(p => px[p].a == 255).ToList();
         Assert.Equal(26 * 18, opaque.Count);
-        Assert.Equal(55 * 128 + 49, opaque.First());
-        Assert.Equal(72 * 128 + 74, opaque.Last());
+        Assert.Equal(55 * 128 + 51, opaque.First());
+        Assert.Equal(72 * 128 + 76, opaque.Last());
         Assert.NotSame(Main.TextureAlpha8Base_128, t);
         Assert.All(Main.TextureAlpha8Base_128.GetPixels32(), c => Assert.Equal(0, c.a));
+        // A character the font lacks is drawn as a space.
+        Assert.Equal(TextToTexture.InstantiateTextTexture("8 ", 128, TextAnchor.LowerLeft).GetPixels32(),
+            TextToTexture.InstantiateTextTexture("8\n", 128, TextAnchor.LowerLeft).GetPixels32());
     }
 
     [Fact]
@@ -244,6 +248,7 @@ public class RuleTests
     public void LerpColorsGoesPartWay()
     {
         Assert.Equal(new Color32(100, 50, 25, 127), TextureHelpers.LerpColors(new Color32(0, 0, 0, 0), new Color32(200, 100, 50, 255), 0.5f));
+        Assert.Equal(new Color32(95, 0, 0, 255), TextureHelpers.LerpColors(new Color32(100, 0, 0, 255), new Color32(90, 0, 0, 255), 0.5f));
         Color e = TextureHelpers.LerpColors(new Color(0f, 0f, 0f, 0f), new Color(0.25f, 0.5f, 0.5f, 0.5f), 2f);
         Assert.Equal(new Color(0.5f, 1f, 1f, 1f), e);
     }
@@ -268,6 +273,7 @@ public class RuleTests
         Assert.Equal(2 * 3 * 2 * 3, t.Length);
         for (int i = 0; i < t.Length; i += 3)
             Assert.True(Vector3.Cross(v[t[i + 1]] - v[t[i]], v[t[i + 2]] - v[t[i]]).y > 0f, "triangle " + i / 3);
+        Assert.Equal(Enumerable.Repeat(Vector3.up, 12), m.normals);
     }
 
     [Fact]
@@ -287,19 +293,21 @@ public class RuleTests
         Transform root = new GameObject("root").transform;
         root.position = new Vector3(10f, 0f, 0f);
         root.localScale = new Vector3(2f, 2f, 2f);
+        root.gameObject.AddComponent<MeshFilter>().sharedMesh = Helpers.InstantiatePlaneMesh(2f, 2f);
         Transform[] kids = new Transform[2];
         for (int k = 0; k < 2; k++)
         {
             kids[k] = new GameObject("kid" + k).transform;
             kids[k].gameObject.AddComponent<MeshFilter>().sharedMesh = Helpers.InstantiatePlaneMesh(2f, 2f);
             kids[k].gameObject.layer = 8;
-            kids[k].parent = root;
+            // The second mesh object is nested under the first.
+            kids[k].parent = k == 0 ? root : kids[0];
             kids[k].localPosition = new Vector3(5f * k, 0f, 0f);
             kids[k].localScale = Vector3.one;
         }
         Helpers.CombineChildren(root, new Material((Shader)null));
         Vector3[] v = root.GetComponent<MeshFilter>().sharedMesh.vertices;
-        Assert.Equal(8, v.Length);
+        Assert.Equal(12, v.Length);
         Assert.Equal(new[] { 8f, 22f }, new[] { v.Min(p => p.x), v.Max(p => p.x) });
         Assert.Equal(Vector3.zero, root.position);
         Assert.Equal(Quaternion.identity, root.rotation);
@@ -313,17 +321,21 @@ public class RuleTests
     {
         Play.Fresh();
         GameObject g = new GameObject("quad");
-        g.AddComponent<MeshFilter>().sharedMesh = Helpers.InstantiatePlaneMesh(2f, 2f);
+        g.AddComponent<MeshFilter>().sharedMesh = Helpers.InstantiatePlaneMesh(1f, 1f);
+        g.GetComponent<MeshFilter>().sharedMesh.normals = Enumerable.Repeat(new Vector3(0.6f, 0.8f, 0f), 4).ToArray();
         g.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "M" };
-        string[] l = Helpers.MeshToString(g.GetComponent<MeshFilter>(), "Q").Split('\n');
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        string[] l;
+        try { l = Helpers.MeshToString(g.GetComponent<MeshFilter>(), "Q").Split('\n'); }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.Equal("g Q", l[0]);
-        Assert.Equal(new[] { "v 1 0 -1", "v -1 0 -1", "v 1 0 1", "v -1 0 1" }, l.Where(s => s.StartsWith("v ")));
+        Assert.Equal(new[] { "v 0.5 0 -0.5", "v -0.5 0 -0.5", "v 0.5 0 0.5", "v -0.5 0 0.5" }, l.Where(s => s.StartsWith("v ")));
+        Assert.All(l.Where(s => s.StartsWith("vn ")), s => Assert.Equal("vn -0.6 0.8 0", s));
         Assert.Equal(new[] { "vt 0 0", "vt 1 0", "vt 0 1", "vt 1 1" }, l.Where(s => s.StartsWith("vt ")));
         Assert.Contains("usemtl M", l);
-        // The winding is left to the code (see report); each face names its 1-based corners.
-        string[] f = l.Where(s => s.StartsWith("f ")).ToArray();
-        Assert.Equal(new[] { "1/1/1", "2/2/2", "3/3/3" }, f[0].Split(' ').Skip(1).OrderBy(s => s));
-        Assert.Equal(new[] { "2/2/2", "3/3/3", "4/4/4" }, f[1].Split(' ').Skip(1).OrderBy(s => s));
+        // X is mirrored, so each face's order is reversed: the 1-based corners of (0, 2, 1), (2, 3, 1).
+        Assert.Equal(new[] { "f 1/1/1 2/2/2 3/3/3", "f 3/3/3 2/2/2 4/4/4" }, l.Where(s => s.StartsWith("f ")));
     }
 
     [Fact]
@@ -377,6 +389,9 @@ public class RuleTests
         Assert.Equal(new Vector3(3f, 1.5f, 0f), c);
         Assert.Equal(n, Helpers.SlowlySetDiagonally(c, n, 1f));
         Assert.Equal(n, Helpers.SlowlySetDiagonally(n, n, 1f));
+        // Rotations take the short way over the 0/360 seam.
+        Quaternion q = Helpers.SlowlySetDiagonally(Quaternion.Euler(0f, 350f, 0f), Quaternion.Euler(0f, 10f, 0f), 5f);
+        Assert.Equal(355f, q.eulerAngles.y, 3);
     }
 
     [Fact]
@@ -406,8 +421,28 @@ public class RuleTests
     }
 
     [Fact]
-    public void FindAllIndexGivesDuplicatesTheFirstIndex()
+    public void FindAllIndexGivesEachMatchItsOwnIndex()
     {
-        Assert.Equal(new[] { 0, 0, 3 }, Helpers.FindAllIndex(new List<int> { 5, 7, 5, 6 }, x => x != 7));
+        Assert.Equal(new[] { 0, 2, 3 }, Helpers.FindAllIndex(new List<int> { 5, 7, 5, 6 }, x => x != 7));
+    }
+
+    [Fact]
+    public void ColliderCornersAreScaledOnceAroundItsCentre()
+    {
+        Play.Fresh();
+        GameObject g = new GameObject("box");
+        Mesh box = new Mesh();
+        box.vertices = new[] { new Vector3(1f, 0f, 0f), new Vector3(3f, 2f, 2f), new Vector3(1f, 2f, 0f) };
+        box.triangles = new[] { 0, 1, 2 };
+        g.AddComponent<MeshFilter>().sharedMesh = box;
+        g.AddComponent<MeshCollider>();
+        g.transform.position = new Vector3(10f, 0f, 0f);
+        g.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        g.transform.localScale = new Vector3(2f, 2f, 2f);
+        Vector3[] corners = Helpers.GetColliderVertexPositions(g);
+        Vector3[] local = { new Vector3(3f, 2f, 2f), new Vector3(1f, 0f, 0f) };
+        foreach (Vector3 c in local)
+            Assert.Contains(corners, p => Vector3.Distance(p, g.transform.TransformPoint(c)) < 1e-3f);
+        Assert.Equal(Quaternion.Euler(0f, 90f, 0f), g.transform.rotation);
     }
 }
