@@ -402,8 +402,7 @@ public class Helpers : MonoBehaviour {
 		
 		public static Bounds GetSummaryBoundsOfAllObjectRenderers(Transform t, bool OnlyEnabledRenderers = true) {
 				Renderer[] renderers = t.GetComponentsInChildren<Renderer>();
-				Bounds ret = GetSummaryBoundsOfAllObjectRenderers(renderers, OnlyEnabledRenderers);
-				return ret;
+				return GetSummaryBoundsOfAllObjectRenderers(renderers, OnlyEnabledRenderers);
 		}
 		
 		
@@ -603,8 +602,7 @@ public class Helpers : MonoBehaviour {
 				Vector3[] vec = new Vector3[8];
 		
 				Matrix4x4 tm = g.transform.localToWorldMatrix;
-				Quaternion bakupDirection;
-				bakupDirection = g.transform.rotation;
+				Quaternion backupRotation = g.transform.rotation;
 				// Rotation is cleared so collider.bounds gives unrotated extents. The matrix tm
 				// was captured before, so the corners still get the real rotation.
 				g.transform.rotation = Quaternion.identity;
@@ -623,7 +621,7 @@ public class Helpers : MonoBehaviour {
 				vec[5] = tm.MultiplyPoint3x4(new Vector3(-ext.x, -ext.y, ext.z));
 				vec[6] = tm.MultiplyPoint3x4(new Vector3(ext.x, -ext.y, -ext.z));
 				vec[7] = tm.MultiplyPoint3x4(-ext);
-				g.transform.rotation = bakupDirection;
+				g.transform.rotation = backupRotation;
 				
 				return vec;
 		} 
