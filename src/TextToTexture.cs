@@ -59,12 +59,11 @@ public class TextToTexture : MonoBehaviour
         float relativeWidth = 1f / fontSideCount;
         float fwidth = Mathf.Floor(relativeWidth * tWidth);
         float fheight = Mathf.Floor(relativeWidth * tHeight);
-        int fnRemainder = fn % fontSideCount;
-        int lineNum = fnRemainder;
+        int columnNum = fn % fontSideCount;
         // Texture rows count up from the bottom, so the row is flipped to put index 0 in the top
         // row of the sheet.
-        int rowNum = fontSideCount -1 - (fn - fnRemainder)/fontSideCount;
-        symbolRect = new Rect(lineNum * fwidth, rowNum * fheight, fwidth, fheight);
+        int rowNum = fontSideCount -1 - (fn - columnNum)/fontSideCount;
+        symbolRect = new Rect(columnNum * fwidth, rowNum * fheight, fwidth, fheight);
         if(fn != GetSymbolNumber(" "))
         {
             //Некоторые символы меньше по размеру. Сокращаем резмер области для курсора.
@@ -73,11 +72,9 @@ public class TextToTexture : MonoBehaviour
                 Main.FontTextureColors, tWidth, tHeight, symbolRect);
             int rw = (int)symbolRect.width;
             int rh = (int)symbolRect.height;
-            // Despite the names, minXp ends as the rightmost opaque column, minXr as the leftmost,
-            // and minY as the highest opaque row.
-            int minXp = 0;
-            int minXr = rw;
-            int minY = 0;
+            int maxX = 0;
+            int minX = rw;
+            int maxY = 0;
             for(int y = 0; y < rh; y++)
             {
                 for(int x = 0; x < rw; x++)
@@ -86,31 +83,31 @@ public class TextToTexture : MonoBehaviour
                     Color32 c = cs[p];
                     if(c.a >= cmin)
                     {
-                        if(x > minXp)
+                        if(x > maxX)
                         {
-                            minXp = x;
+                            maxX = x;
                         }
-                        if(x < minXr)
+                        if(x < minX)
                         {
-                            minXr = x;
+                            minX = x;
                         }
-                        if(y > minY)
+                        if(y > maxY)
                         {
-                            minY = y;
+                            maxY = y;
                         }
                     }
                 }
             }
             // Two pixel margin: with opaque columns 5..30, x moves by 3 and width becomes 29.
             // Height is measured up from the unchanged cell bottom.
-            int ccg = 2;
-            symbolRect.width = (float)(minXp - minXr + ccg * 2);
-            symbolRect.x += minXr - ccg;
+            int margin = 2;
+            symbolRect.width = maxX - minX + margin * 2;
+            symbolRect.x += minX - margin;
             if(symbolRect.x < 0f)
             {
                 symbolRect.x = 0;
             }
-            symbolRect.height = (float)(minY + ccg * 2);
+            symbolRect.height = maxY + margin * 2;
             // Keeps the rect inside the sheet's right and top edges.
             if(symbolRect.x+symbolRect.width >= tWidth)
             {
