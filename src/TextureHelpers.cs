@@ -11,17 +11,15 @@ public class TextureHelpers : MonoBehaviour
     public static Color32[] ScaleColors(Color32[] c, int width, int height, int newWidth, int newHeight) 
     {
         Color32[] newColor = new Color32[newWidth * newHeight];
-        int fi;
         float rx = (float)width / (float)newWidth;
         float ry = (float)height / (float)newHeight;
-        fi = width;
-        for (int y = 0, ny = newWidth; y < newHeight; y++) //y,x новых пикселей
+        for (int y = 0; y < newHeight; y++) //y,x новых пикселей
         {
-            int i = (int)(ry * y) * fi; //расчитанный i-ыый байт в исходной текстуре
-            int nl = y * ny;
-            for (int z = 0; z < ny; z++)
+            int i = (int)(ry * y) * width; //расчитанный i-ыый байт в исходной текстуре
+            int nl = y * newWidth;
+            for (int x = 0; x < newWidth; x++)
             {
-                newColor[nl + z] = c[(int)(i + rx * z)];
+                newColor[nl + x] = c[(int)(i + rx * x)];
             }
         }
         return newColor;
