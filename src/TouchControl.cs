@@ -77,8 +77,7 @@ public class TouchControl : MonoBehaviour
     public static void UpdateTouchControlsInterfacePlane(Part p)
     {
         InterfaceHelpers.UpdateInterfacePlane(TouchButton[(int)p].bTransform,
-                new Vector2(TouchButton[(int)p].bPosition.x,
-                    TouchButton[(int)p].bPosition.y),
+                TouchButton[(int)p].bPosition,
                 new Vector2(bSize, bSize * Main.ResolutionAspect),
                 25f);
     }
@@ -179,6 +178,6 @@ public class TouchControl : MonoBehaviour
                 v = -1;
             }
         }
-        return new Vector2((float)h,(float)v);
+        return new Vector2(h, v);
     }
 }
