@@ -28,7 +28,7 @@ public class Main : MonoBehaviour {
 	public static int TerrainResolution = 32; // Resolution of Terrain
 	
 	public static int TerrainSize = 768; // Размер ландшафта
-	public static LayerMask TerrainLayerMask;
+	public static LayerMask TerrainLayer;
 	public static Transform gTerrain;
 	float distanceMultiplier = 0.05f; // зависимость скорости смещения камеры
 	
@@ -649,7 +649,7 @@ public class Main : MonoBehaviour {
         {
             tBounds = Helpers.GetSummaryBoundsOfAllObjectRenderers(t, true);
         }
-        Vector3 terrainNormal = Vector3.zero;
+        Vector3 terrainTilt = Vector3.zero;
         Vector3 p1 = tBounds.center + new Vector3(tBounds.extents.x, 0f, -tBounds.extents.z);
         Vector3 p2 = tBounds.center + new Vector3(-tBounds.extents.x, 0f, tBounds.extents.z);
         RaycastHit hit1 = GetTerrainRaycastHitAtPoint(p1);
@@ -660,10 +660,10 @@ public class Main : MonoBehaviour {
         RaycastHit hit4 = GetTerrainRaycastHitAtPoint(p4);
 
         // Averaging five normals smooths out single-triangle slopes under large objects.
-        terrainNormal = Quaternion.FromToRotation(Vector3.up, ((hit.normal + hit2.normal + hit1.normal + hit3.normal + hit4.normal) * 0.2f)).eulerAngles;
+        terrainTilt = Quaternion.FromToRotation(Vector3.up, ((hit.normal + hit2.normal + hit1.normal + hit3.normal + hit4.normal) * 0.2f)).eulerAngles;
 
-        float eyF = t.eulerAngles.y;
-        t.eulerAngles = new Vector3(terrainNormal.x, eyF, terrainNormal.z);
+        float yaw = t.eulerAngles.y;
+        t.eulerAngles = new Vector3(terrainTilt.x, yaw, terrainTilt.z);
     }
 
     /// <summary>
@@ -672,14 +672,14 @@ public class Main : MonoBehaviour {
     /// </summary>
     public static void InstantiateCarShadow(int CarNumber)
     {
-        Vector3 Car0OriginalWorldSize = Helpers.GetSummaryBoundsOfAllObjectRenderers(Car[CarNumber].cTransform, true).size;
+        Vector3 CarOriginalWorldSize = Helpers.GetSummaryBoundsOfAllObjectRenderers(Car[CarNumber].cTransform, true).size;
 
         Car[CarNumber].shadow = new GameObject("Shadow").transform;
         Car[CarNumber].shadowMeshFilter = Car[CarNumber].shadow.gameObject.AddComponent<MeshFilter>();
         Car[CarNumber].shadow.gameObject.AddComponent<MeshRenderer>();
 
         int shadowMeshFilterVerticesValue = 2;
-        Car[CarNumber].shadowMesh = Helpers.InstantiatePlaneMesh(Car0OriginalWorldSize.x * 1.3125f, Car0OriginalWorldSize.z * 1.3125f, shadowMeshFilterVerticesValue, shadowMeshFilterVerticesValue, Helpers.AnchorPoint.Center);
+        Car[CarNumber].shadowMesh = Helpers.InstantiatePlaneMesh(CarOriginalWorldSize.x * 1.3125f, CarOriginalWorldSize.z * 1.3125f, shadowMeshFilterVerticesValue, shadowMeshFilterVerticesValue, Helpers.AnchorPoint.Center);
         
         Car[CarNumber].shadowMeshVertices = Car[CarNumber].shadowMesh.vertices;
         
@@ -705,37 +705,36 @@ public class Main : MonoBehaviour {
 		GameObject BaseGrassBatch = new GameObject("BaseGrassBatch");
 		
 		Transform BaseGrassBatchTransform = BaseGrassBatch.transform;
-		float GOCrmX = offsetMultiplier;
-		float MpdOGCrmX = GrassRowCount * 0.5f;
-		float Td2 = GOCrmX * MpdOGCrmX;
-		Vector3 Mpd = new Vector3(Td2, 0f, Td2);
+		float RowCountHalf = GrassRowCount * 0.5f;
+		float Radius = offsetMultiplier * RowCountHalf;
+		Vector3 CenterOffset = new Vector3(Radius, 0f, Radius);
 		
-		float Ldh = GOCrmX * 0.5f;
+		float JitterHalf = offsetMultiplier * 0.5f;
 		
 		for(int h = 0; h < GrassRowCount; h++)
 		{
 			for(int i = 0; i < GrassRowCount; i++)
 			{
-				float h1 = i * GOCrmX;
-				float h2 = h * GOCrmX;
+				float x = i * offsetMultiplier;
+				float z = h * offsetMultiplier;
 				
-				float h1s = UnityEngine.Random.Range(-Ldh, Ldh);
-				float h2s = UnityEngine.Random.Range(-Ldh, Ldh);
+				float xJitter = UnityEngine.Random.Range(-JitterHalf, JitterHalf);
+				float zJitter = UnityEngine.Random.Range(-JitterHalf, JitterHalf);
 		
-				Vector3 p = new Vector3(h1 + h1s, 0f, h2 + h2s);
+				Vector3 p = new Vector3(x + xJitter, 0f, z + zJitter);
 		
-				Vector3 p2 = p - Mpd;
+				Vector3 p2 = p - CenterOffset;
 		
 				// The radius equals half the grid width, so corners are dropped and the clump is
 				// round.
-				if(Vector2.Distance(new Vector2(p2.x, p2.z), Vector2.zero) <= Td2)
+				if(Vector2.Distance(new Vector2(p2.x, p2.z), Vector2.zero) <= Radius)
 				{
                     
                     Transform GrassTransform = (Instantiate(BaseGrass) as GameObject).transform;
-					GrassTransform.transform.position = p2;
+					GrassTransform.position = p2;
 					float ry = UnityEngine.Random.Range(0f, 360f);
 					GrassTransform.eulerAngles = new Vector3(0f, ry, 0f);
-					GrassTransform.transform.parent = BaseGrassBatchTransform;
+					GrassTransform.parent = BaseGrassBatchTransform;
                 }
 			}
         }
@@ -775,8 +774,8 @@ public class Main : MonoBehaviour {
 			BaseGrassWidth = GrassSize.x;
 			BaseGrassHeight = GrassSize.y;
 
-			float GCBW = BaseGrassBatchSetWidth / BaseGrassBatchRowCount;
-			GameObject BaseGrassBatch1 = GetBaseGrassBatch(BaseGrassBatchRowCount, BaseWidth: BaseGrassWidth, offsetMultiplier: GCBW);
+			float BaseGrassStep = BaseGrassBatchSetWidth / BaseGrassBatchRowCount;
+			GameObject BaseGrassBatch1 = GetBaseGrassBatch(BaseGrassBatchRowCount, BaseWidth: BaseGrassWidth, offsetMultiplier: BaseGrassStep);
 			
 			Helpers.MeshToFile(BaseGrassBatch1.GetComponent<MeshFilter>(), "Assets/Resources/Meshes/GrassBatch.obj", "GrassBatch");
 			Destroy(BaseGrassBatch1);
@@ -802,21 +801,19 @@ public class Main : MonoBehaviour {
 		BaseGrassHeightHalf = BaseGrassHeight * 0.5f;
 		
 		// ceil(768 / 16) = 48, so a 48 x 48 grid of grass cells covers the terrain.
-		int OG1 = Mathf.CeilToInt(TerrainSize / BaseGrassBatchSetWidth);
+		int GrassCellsCount = Mathf.CeilToInt(TerrainSize / BaseGrassBatchSetWidth);
 		
-		for(int h = 0; h < OG1; h++)
+		for(int h = 0; h < GrassCellsCount; h++)
 		{
-			for(int i = 0; i < OG1; i++)
+			for(int i = 0; i < GrassCellsCount; i++)
 			{
-				float TDx = UnityEngine.Random.Range(-0.5f, 0.5f) * BaseGrassBatchSetWidthHalf;
+				float Jitter = UnityEngine.Random.Range(-0.5f, 0.5f) * BaseGrassBatchSetWidthHalf;
 				// One random value jitters both axes, so each cell shifts along the diagonal.
-				float TDy = TDx;
-				float TDz = TDx;
 				
-				Vector3 p = new Vector3((i + 0.5f) * BaseGrassBatchSetWidth + TDy, 0f, (h + 0.5f) * BaseGrassBatchSetWidth + TDz) - TSH;
+				Vector3 p = new Vector3((i + 0.5f) * BaseGrassBatchSetWidth + Jitter, 0f, (h + 0.5f) * BaseGrassBatchSetWidth + Jitter) - TSH;
 				RaycastHit hitp = GetTerrainRaycastHitAtPoint(p);
 				Quaternion hitpRotation = GetTerrainRaycastHitRotationAtPoint(hitp);
-				float p1a = UnityEngine.Random.Range(0f, 360f);
+				float Angle = UnityEngine.Random.Range(0f, 360f);
 				
 				Vector3 p1 = p + (hitpRotation * new Vector3(BaseGrassBatchSetWidthHalf, 0f, -BaseGrassBatchSetWidthHalf));
 				Vector3 p2 = p + (hitpRotation * new Vector3(-BaseGrassBatchSetWidthHalf, 0f, BaseGrassBatchSetWidthHalf));
@@ -827,30 +824,30 @@ public class Main : MonoBehaviour {
 				RaycastHit hit3 = GetTerrainRaycastHitAtPoint(p3);
 				RaycastHit hit4 = GetTerrainRaycastHitAtPoint(p4);
 				
-				int RC = UnityEngine.Random.Range(0, 2);
+				int GrassNumber = UnityEngine.Random.Range(0, 2);
 				
 				// Grass2 if 0
 				// Grass1 if 1
 				
-				float va = 0.125f;
+				float NormalTolerance = 0.125f;
 				// Grass goes only where all four corner normals agree within 0.125, so it is not
 				// draped over bends where a flat clump would float or sink.
-				bool _here = Vector3.Distance(hit2.normal, hit3.normal) < va && Vector3.Distance(hit3.normal, hit1.normal) < va && Vector3.Distance(hit1.normal, hit4.normal) < va && Vector3.Distance(hit4.normal, hit2.normal) < va && Vector3.Distance(hit2.normal, hit1.normal) < va && Vector3.Distance(hit4.normal, hit3.normal) < va;
+				bool Flat = Vector3.Distance(hit2.normal, hit3.normal) < NormalTolerance && Vector3.Distance(hit3.normal, hit1.normal) < NormalTolerance && Vector3.Distance(hit1.normal, hit4.normal) < NormalTolerance && Vector3.Distance(hit4.normal, hit2.normal) < NormalTolerance && Vector3.Distance(hit2.normal, hit1.normal) < NormalTolerance && Vector3.Distance(hit4.normal, hit3.normal) < NormalTolerance;
                  
-				if(_here)
+				if(Flat)
 				{
 					Transform t = (Instantiate(GrassBatch) as GameObject).transform;
 					
-					AddImposter(t, GrassLodDistance, (RC == 0) ? ImpostersClasses.Grass2 : ImpostersClasses.Grass1, false);
+					AddImposter(t, GrassLodDistance, (GrassNumber == 0) ? ImpostersClasses.Grass2 : ImpostersClasses.Grass1, false);
 					
 					// Height 0 puts the clump on the surface; rotate is false because the rotation
 					// is set from the terrain normal just below.
 					SetTransformOnTerrain(t, p, 0f, false, false, GrassBatchBounds);
 					
 					t.rotation = hitpRotation;
-					t.Rotate(Vector3.up, p1a, Space.Self);
+					t.Rotate(Vector3.up, Angle, Space.Self);
 					
-					if(RC == 0)
+					if(GrassNumber == 0)
 					{
 						t.parent = gbo2;
 						t.GetChild(0).renderer.sharedMaterial = GrassColor2Material;
@@ -888,7 +885,7 @@ public class Main : MonoBehaviour {
 		
 		cp.renderer.material = CheckPointMaterial;
 		
-		cp.transform.position = new Vector3(0f, -TerrainSize, 0f);
+		cp.position = new Vector3(0f, -TerrainSize, 0f);
 		
 		return cp;
 	}
@@ -911,12 +908,12 @@ public class Main : MonoBehaviour {
             carClass.CarBody.parent = carClass.cTransform;
             carClass.CarBody.gameObject.AddComponent<MeshRenderer>();
             carClass.CarBody.localPosition = new Vector3(0f, 0.95f, 0f);
-            MeshFilter mc = carClass.CarBody.gameObject.AddComponent<MeshFilter>();
-            mc.sharedMesh = BaseCarBodyMesh;
+            MeshFilter mf = carClass.CarBody.gameObject.AddComponent<MeshFilter>();
+            mf.sharedMesh = BaseCarBodyMesh;
             carClass.CarBody.renderer.sharedMaterial = m;
 
-            Vector3 Car0OriginalWorldSize = Helpers.GetSummaryBoundsOfAllObjectRenderers(carClass.cTransform, true).size;
-            GameObject cbr = carClass.cTransform.gameObject;
+            Vector3 CarOriginalWorldSize = Helpers.GetSummaryBoundsOfAllObjectRenderers(carClass.cTransform, true).size;
+            GameObject CarObject = carClass.cTransform.gameObject;
             carClass.cRigidbody = carClass.cTransform.gameObject.AddComponent<Rigidbody>();
             carClass.cRigidbody.mass = 1380f;
             carClass.cRigidbody.drag = 0f;
@@ -929,16 +926,16 @@ public class Main : MonoBehaviour {
             ccl.sharedMesh = BaseCarBodyColliderMesh;
             ccl.convex = true;
 
-            carClass.cControl = cbr.AddComponent<CarControl>();
+            carClass.cControl = CarObject.AddComponent<CarControl>();
             carClass.cControl.readUserInput = userInput;
             // Car.Count is read before Car.Add below, so these numbers equal this car's index in
             // Car.
             carClass.cControl.CarNumber = Car.Count;
 
-            carClass.cVisuals = cbr.AddComponent<CarVisuals>();
+            carClass.cVisuals = CarObject.AddComponent<CarVisuals>();
             carClass.cVisuals.CarNumber = Car.Count;
 
-            carClass.cSound = cbr.AddComponent<CarSound>();
+            carClass.cSound = CarObject.AddComponent<CarSound>();
             carClass.cSound.CarNumber = Car.Count;
             carClass.cSound.BodyImpactAudio = CarImpactSound;
 
@@ -950,7 +947,7 @@ public class Main : MonoBehaviour {
             carClass.cSound.EngineAudio = Engine.gameObject.AddComponent<AudioSource>();
             carClass.cSound.EngineAudio.clip = CarEngineSound;
             carClass.cSound.EngineAudio.rolloffMode = AudioRolloffMode.Logarithmic;
-            carClass.cSound.EngineAudio.minDistance = (Car0OriginalWorldSize.z * 0.25f);
+            carClass.cSound.EngineAudio.minDistance = (CarOriginalWorldSize.z * 0.25f);
             carClass.cSound.EngineAudio.maxDistance = 100f;
             carClass.cSound.EngineAudio.playOnAwake = false;
             carClass.cSound.EngineAudio.loop = true;
@@ -961,7 +958,7 @@ public class Main : MonoBehaviour {
             carClass.cSound.SkidAudio = Skid.gameObject.AddComponent<AudioSource>();
             carClass.cSound.SkidAudio.clip = CarSkidSound;
             carClass.cSound.SkidAudio.rolloffMode = AudioRolloffMode.Logarithmic;
-            carClass.cSound.SkidAudio.minDistance = (Car0OriginalWorldSize.z * 0.125f);
+            carClass.cSound.SkidAudio.minDistance = (CarOriginalWorldSize.z * 0.125f);
             carClass.cSound.SkidAudio.maxDistance = 100f;
             carClass.cSound.SkidAudio.playOnAwake = false;
             carClass.cSound.SkidAudio.loop = false;
@@ -972,7 +969,7 @@ public class Main : MonoBehaviour {
         }
 
         // Editor-only switch for exporting body and wheels as one mesh; off at runtime.
-        bool uWheels = false;
+        bool uniteWheels = false;
 		
 		if(!carClass.cExternalInput)
 		{
@@ -1008,8 +1005,8 @@ public class Main : MonoBehaviour {
 				
 				// Front suspension is stiffer than rear (10000 vs 8300), and front tyres grip more
 				// sideways (1.05 vs 0.95).
-				float makedSpring = 10000f;
-				float makedDamper = 600f;
+				float frontSpring = 10000f;
+				float frontDamper = 600f;
 				
 				float rearSpring = 8300f;
 				float rearDamper = 492f;
@@ -1030,8 +1027,8 @@ public class Main : MonoBehaviour {
 					WheelRotationLocal = 180f;
 					if(!carClass.cExternalInput)
 					{
-						suspensionSpringLocal.spring = makedSpring;
-						suspensionSpringLocal.damper = makedDamper;
+						suspensionSpringLocal.spring = frontSpring;
+						suspensionSpringLocal.damper = frontDamper;
 						cw.sidewaysForceFactor = frontSidewaysForceFactor;
 					}
 					BrakePositionXLocal = bz;
@@ -1043,8 +1040,8 @@ public class Main : MonoBehaviour {
 					WheelRotationLocal = 0f;
 					if(!carClass.cExternalInput)
 					{
-						suspensionSpringLocal.spring = makedSpring;
-						suspensionSpringLocal.damper = makedDamper;
+						suspensionSpringLocal.spring = frontSpring;
+						suspensionSpringLocal.damper = frontDamper;
 						cw.sidewaysForceFactor = frontSidewaysForceFactor;
 					}
 					BrakePositionXLocal = -bz;
@@ -1091,14 +1088,14 @@ public class Main : MonoBehaviour {
 				}
 			}
 			
-			if(uWheels)
+			if(uniteWheels)
 			{
 				// Unite car and wheels in one mesh
-				List<Transform> CarUnity = new List<Transform>();
-				CarUnity.Add(carClass.CarBody);
+				List<Transform> CarParts = new List<Transform>();
+				CarParts.Add(carClass.CarBody);
 				// COLLIDERS ARE NOT RENDERERED
-				for(int i = 0; i < carClass.Tire.Length; i++) {CarUnity.Add(carClass.Tire[i]);}
-				Helpers.CombineChildren(CarUnity, carClass.CarBody.renderer.material);
+				for(int i = 0; i < carClass.Tire.Length; i++) {CarParts.Add(carClass.Tire[i]);}
+				Helpers.CombineChildren(CarParts, carClass.CarBody.renderer.material);
 				MeshFilter mfb = carClass.CarBody.GetComponentInChildren<MeshFilter>();
 				Vector3[] VerticesOld = mfb.mesh.vertices;
 				Vector3 CBodyLocalPosition = new Vector3(0f, 0.95f, 0f);
@@ -1119,17 +1116,17 @@ public class Main : MonoBehaviour {
 			Destroy(carClass.cTransform.gameObject);
             carClass.cTransform = (Instantiate(CarImposter) as GameObject).transform;
             carClass.cTransform.name = p_Name;
-			Transform i0 = carClass.cTransform.FindChild("Lod_0");
+			Transform Lod0 = carClass.cTransform.FindChild("Lod_0");
 			// The kinematic rigidbody and convex collider let the physics car hit the rival
 			// without the rival reacting to forces.
-			Rigidbody crb = i0.gameObject.AddComponent<Rigidbody>();
+			Rigidbody crb = Lod0.gameObject.AddComponent<Rigidbody>();
 			crb.isKinematic = true;
 			crb.useGravity = false;
 			crb.useConeFriction = false;
-			MeshCollider ccld = i0.gameObject.AddComponent<MeshCollider>();
+			MeshCollider ccld = Lod0.gameObject.AddComponent<MeshCollider>();
 			ccld.sharedMesh = BaseCarBodyColliderMesh;
 			ccld.convex = true;
-            i0.renderer.sharedMaterial = m;
+            Lod0.renderer.sharedMaterial = m;
             AddImposter(carClass.cTransform, CarLodDistance, ImpostersClasses.Car, false);
 		}
 		
@@ -1196,13 +1193,13 @@ public class Main : MonoBehaviour {
         s = RaceSpline.AddComponent<SplineTrailRenderer>();
         List<Vector3> RaceSplineKnots = new List<Vector3>();
         float SplineOffset = TerrainOffset * 2f;
-        float TerrainSize1 = TerrainSize - SplineOffset;
+        float SplineOffsetMax = TerrainSize - SplineOffset;
 
         for (int i = 0; i < RaceSplineKnotsBaseRowCount; i++)
         {
-            float x1 = UnityEngine.Random.Range(SplineOffset, TerrainSize1);
-            float z1 = UnityEngine.Random.Range(SplineOffset, TerrainSize1);
-            Vector3 RaceSplineKnot1 = new Vector3(x1, 0f, z1);
+            float x1 = UnityEngine.Random.Range(SplineOffset, SplineOffsetMax);
+            float z1 = UnityEngine.Random.Range(SplineOffset, SplineOffsetMax);
+            Vector3 RaceSplineKnot = new Vector3(x1, 0f, z1);
             int ChoosingPoint = 1;
             if (RaceSplineKnots.Count > ChoosingPoint)
             {
@@ -1210,18 +1207,17 @@ public class Main : MonoBehaviour {
                 // RaceSplineMaxAngle are dropped, so fewer than 45 knots can result.
                 Vector3 preKnotSpline = RaceSplineKnots[RaceSplineKnots.Count - ChoosingPoint] - RaceSplineKnots[RaceSplineKnots.Count - ChoosingPoint - 1];
                 Vector3 preKnotSplineNormalized = preKnotSpline.normalized;
-                Vector3 KnotCrm = RaceSplineKnot1 - RaceSplineKnots[RaceSplineKnots.Count - ChoosingPoint];
-                Quaternion rotateKnotCrm = Quaternion.FromToRotation(preKnotSplineNormalized, KnotCrm.normalized);
-                Vector3 rotateKnotCrm1 = rotateKnotCrm.eulerAngles;
-                float angle = rotateKnotCrm1.y;
+                Vector3 KnotDelta = RaceSplineKnot - RaceSplineKnots[RaceSplineKnots.Count - ChoosingPoint];
+                Quaternion rotateKnotDelta = Quaternion.FromToRotation(preKnotSplineNormalized, KnotDelta.normalized);
+                float angle = rotateKnotDelta.eulerAngles.y;
                 if (angle <= RaceSplineMaxAngle)
                 {
-                    RaceSplineKnots.Add(RaceSplineKnot1);
+                    RaceSplineKnots.Add(RaceSplineKnot);
                 }
             }
             else
             {
-                RaceSplineKnots.Add(RaceSplineKnot1);
+                RaceSplineKnots.Add(RaceSplineKnot);
             }
             // The first knot is doubled and the last knot doubled after the loop, giving the
             // spline control points at both ends so it passes through the end knots.
@@ -1239,33 +1235,33 @@ public class Main : MonoBehaviour {
         {
             s.AddPoint(new Vector3(RaceSplineKnots[i].x, 0f, RaceSplineKnots[i].z));
         }
-        int va = s.vertices.Count;
+        int VerticesCount = s.vertices.Count;
 
         float MinX = Mathf.Infinity;
         float MinZ = Mathf.Infinity;
         float MaxX = Mathf.NegativeInfinity;
         float MaxZ = Mathf.NegativeInfinity;
 
-        for (int i = 0; i < va; i++)
+        for (int i = 0; i < VerticesCount; i++)
         {
-            float p1 = s.vertices[i].x;
-            float p2 = s.vertices[i].z;
-            if (p1 < MinX)
+            float x = s.vertices[i].x;
+            float z = s.vertices[i].z;
+            if (x < MinX)
             {
-                MinX = p1;
+                MinX = x;
             }
-            if (p2 < MinZ)
+            if (z < MinZ)
             {
-                MinZ = p2;
+                MinZ = z;
             }
 
-            if (p1 > MaxX)
+            if (x > MaxX)
             {
-                MaxX = p1;
+                MaxX = x;
             }
-            if (p2 > MaxZ)
+            if (z > MaxZ)
             {
-                MaxZ = p2;
+                MaxZ = z;
             }
         }
 
@@ -1278,16 +1274,16 @@ public class Main : MonoBehaviour {
         float ArrayHorizontalWidthKoef = TerrainIndentX / ArrayHorizontalWidth;
         float ArrayVerticalWidthKoef = TerrainIndentX / ArrayVerticalWidth;
 
-        float ArrayHorizontalCrm = MinX + (ArrayHorizontalWidth * 0.5f);
-        float ArrayVerticalCrm = MinZ + (ArrayVerticalWidth * 0.5f);
+        float ArrayHorizontalCenter = MinX + (ArrayHorizontalWidth * 0.5f);
+        float ArrayVerticalCenter = MinZ + (ArrayVerticalWidth * 0.5f);
 
-        for (int i = 0; i < va; i++)
+        for (int i = 0; i < VerticesCount; i++)
         {
-            s.vertices[i] -= new Vector3(ArrayHorizontalCrm, 0f, ArrayVerticalCrm);
+            s.vertices[i] -= new Vector3(ArrayHorizontalCenter, 0f, ArrayVerticalCenter);
             s.vertices[i] = new Vector3(s.vertices[i].x * ArrayHorizontalWidthKoef, 0f, s.vertices[i].z * ArrayVerticalWidthKoef);
         }
 
-        for (int i = 0; i < va; i++)
+        for (int i = 0; i < VerticesCount; i++)
         {
             // The terrain is raised only now, after rescaling, so heights match the final xz
             // positions.
@@ -1426,10 +1422,10 @@ public class Main : MonoBehaviour {
         }
         else
         {
-			Vector2 hvBoT = TouchControl.GetHVBasedOnTouch();
-			inputHorizontal = hvBoT.x;
-			inputForward = Mathf.Clamp(hvBoT.y, 0f, 1f);
-			inputBackward = -1f * Mathf.Clamp(hvBoT.y, -1f, 0f);
+			Vector2 TouchInput = TouchControl.GetHVBasedOnTouch();
+			inputHorizontal = TouchInput.x;
+			inputForward = Mathf.Clamp(TouchInput.y, 0f, 1f);
+			inputBackward = -1f * Mathf.Clamp(TouchInput.y, -1f, 0f);
 		}
 		
 		return new Vector3(inputHorizontal, inputForward, inputBackward);
@@ -1504,16 +1500,16 @@ public class Main : MonoBehaviour {
 	/// </summary>
 	public static Transform BatchLods1 (string n, ImpostersClasses ic, float d, Color c = default(Color))
 	{
-		List<Transform> GrassTransforms = new List<Transform>();
+		List<Transform> Lod1Transforms = new List<Transform>();
 		
-		for(int i = 0; i < ImpostersLod1.Count; i++) if(ImposterClass[i] == ic) GrassTransforms.Add(ImpostersLod1[i].transform);
+		for(int i = 0; i < ImpostersLod1.Count; i++) if(ImposterClass[i] == ic) Lod1Transforms.Add(ImpostersLod1[i].transform);
 		
 		Transform gbo = new GameObject(n).transform;
 		
-		Material GrassMaterial = Resources.Load("Materials/Imposters/" + n) as Material;
-		GrassMaterial.SetFloat("Distance", d - 7.5f);
-		if(c != default(Color)) GrassMaterial.color = c;
-		BatchObjectParts(n, GrassTransforms, gbo, GrassMaterial);
+		Material Lod1Material = Resources.Load("Materials/Imposters/" + n) as Material;
+		Lod1Material.SetFloat("Distance", d - 7.5f);
+		if(c != default(Color)) Lod1Material.color = c;
+		BatchObjectParts(n, Lod1Transforms, gbo, Lod1Material);
 		
 		return gbo;
 	}
@@ -1814,7 +1810,7 @@ public class Main : MonoBehaviour {
 		InstantiateSunLight();
 		ShadersLoad();
 		
-        TerrainLayerMask = LayerMask.NameToLayer("Terrain");
+        TerrainLayer = LayerMask.NameToLayer("Terrain");
         ShadowMaterial = Resources.Load("Materials/Shadow") as Material;
 		
 		SkyTransform = (Instantiate(Resources.Load("Prefabs/SkyboxMesh") as GameObject) as GameObject).transform;
@@ -1914,8 +1910,8 @@ public class Main : MonoBehaviour {
     /// </summary>
     void UpdateCarShadow(int CarNumber)
     {
-        Transform Car1 = Car[CarNumber].cTransform;
-        Car[CarNumber].shadow.eulerAngles = new Vector3(0f, Car1.eulerAngles.y, 0f);
+        Transform CarTransform = Car[CarNumber].cTransform;
+        Car[CarNumber].shadow.eulerAngles = new Vector3(0f, CarTransform.eulerAngles.y, 0f);
 
         for (int i = 0; i < Car[CarNumber].shadowMeshVertices.Length; i++)
         {
@@ -1934,24 +1930,24 @@ public class Main : MonoBehaviour {
     /// </summary>
     public static bool IsSquareOfCar(int sn, int CarNumber)
     {
-        int SectorsResolution1 = GetSquareXNumber(CarSquareNumber[CarNumber]);
+        int CarSquareX = GetSquareXNumber(CarSquareNumber[CarNumber]);
         
-        int SectorsResolution2 = GetSquareZNumber(CarSquareNumber[CarNumber]);
+        int CarSquareZ = GetSquareZNumber(CarSquareNumber[CarNumber]);
 
-        int SectorsResolutionCount1 = SectorsResolution - 1;
-        int a1 = Mathf.Clamp(SectorsResolution1 - 1, 0, SectorsResolutionCount1);
-        int a2 = Mathf.Clamp(SectorsResolution1 + 1, 0, SectorsResolutionCount1);
-        int b1 = Mathf.Clamp(SectorsResolution2 - 1, 0, SectorsResolutionCount1);
-        int b2 = Mathf.Clamp(SectorsResolution2 + 1, 0, SectorsResolutionCount1);
+        int LastSquare = SectorsResolution - 1;
+        int a1 = Mathf.Clamp(CarSquareX - 1, 0, LastSquare);
+        int a2 = Mathf.Clamp(CarSquareX + 1, 0, LastSquare);
+        int b1 = Mathf.Clamp(CarSquareZ - 1, 0, LastSquare);
+        int b2 = Mathf.Clamp(CarSquareZ + 1, 0, LastSquare);
 
-        int b3 = (SectorsResolution2 * SectorsResolution);
+        int b3 = (CarSquareZ * SectorsResolution);
         int b4 = (b1 * SectorsResolution);
         int b5 = (b2 * SectorsResolution);
 
         int q1 = b3 + a1;
         int q2 = b3 + a2;
-        int q3 = b4 + SectorsResolution1;
-        int q4 = b5 + SectorsResolution1;
+        int q3 = b4 + CarSquareX;
+        int q4 = b5 + CarSquareX;
         int q5 = b4 + a1;
         int q6 = b4 + a2;
         int q7 = b5 + a1;
@@ -1977,26 +1973,26 @@ public class Main : MonoBehaviour {
     /// </summary>
     void UpdateTreeCollider(int CarNumber)
     {
-        float d1 = Mathf.Infinity;
-        int g1 = -1;
+        float NearestDistance = Mathf.Infinity;
+        int NearestNumber = -1;
         for (int i = 0; i < TreesNumbersInCarSquares[CarNumber].Count; i++)
         {
             int tn = TreesNumbersInCarSquares[CarNumber][i];
-            float d2 = Vector3.Distance(Car[CarNumber].cTransform.position, Trees[tn].tTransform.position);
-            if (d2 <= d1)
+            float Distance = Vector3.Distance(Car[CarNumber].cTransform.position, Trees[tn].tTransform.position);
+            if (Distance <= NearestDistance)
             {
-                d1 = d2;
-                g1 = tn;
+                NearestDistance = Distance;
+                NearestNumber = tn;
             }
         }
 
-        if (g1 != -1)
+        if (NearestNumber != -1)
         {
-            if (Helpers.LastNotEqualCurrent<int>(ref Car[CarNumber].lastNearestTreeNumber, g1))
+            if (Helpers.LastNotEqualCurrent<int>(ref Car[CarNumber].lastNearestTreeNumber, NearestNumber))
             {
-                Car[CarNumber].TreeCollider.position = Trees[g1].tTransform.position;
-                Car[CarNumber].TreeCollider.rotation = Trees[g1].tTransform.FindChild("Bark").rotation;
-                Car[CarNumber].TreeMeshCollider.sharedMesh = TreeBarkMesh[Trees[g1].tTypeNumber];
+                Car[CarNumber].TreeCollider.position = Trees[NearestNumber].tTransform.position;
+                Car[CarNumber].TreeCollider.rotation = Trees[NearestNumber].tTransform.FindChild("Bark").rotation;
+                Car[CarNumber].TreeMeshCollider.sharedMesh = TreeBarkMesh[Trees[NearestNumber].tTypeNumber];
             }
         }
     }
@@ -2012,28 +2008,28 @@ public class Main : MonoBehaviour {
     /// </summary>
     void UpdateAnimalCollider(int CarNumber)
     {
-        float d1 = Mathf.Infinity;
-        int g1 = -1;
+        float NearestDistance = Mathf.Infinity;
+        int NearestNumber = -1;
         for (int i = 0; i < AnimalsNumbersInCarSquares[CarNumber].Count; i++)
         {
             int tn = AnimalsNumbersInCarSquares[CarNumber][i];
-            float d2 = Vector3.Distance(Car[CarNumber].cTransform.position, Animals[tn].tTransform.position);
-            if (d2 <= d1)
+            float Distance = Vector3.Distance(Car[CarNumber].cTransform.position, Animals[tn].tTransform.position);
+            if (Distance <= NearestDistance)
             {
-                d1 = d2;
-                g1 = tn;
+                NearestDistance = Distance;
+                NearestNumber = tn;
             }
         }
 
-        if (g1 != -1)
+        if (NearestNumber != -1)
         {
-            if (Helpers.LastNotEqualCurrent<int>(ref Car[CarNumber].lastNearestAnimalNumber, g1))
+            if (Helpers.LastNotEqualCurrent<int>(ref Car[CarNumber].lastNearestAnimalNumber, NearestNumber))
             {
-                Car[CarNumber].AnimalCollider.position = Animals[g1].tTransform.position;
-                Car[CarNumber].AnimalCollider.rotation = Animals[g1].tTransform.rotation;
-                if (d1 >= (AnimalsLodDistance * 0.5f))
+                Car[CarNumber].AnimalCollider.position = Animals[NearestNumber].tTransform.position;
+                Car[CarNumber].AnimalCollider.rotation = Animals[NearestNumber].tTransform.rotation;
+                if (NearestDistance >= (AnimalsLodDistance * 0.5f))
                 {
-                    Car[CarNumber].AnimalMeshCollider.sharedMesh = AnimalColliderMesh[Animals[g1].tTypeNumber];
+                    Car[CarNumber].AnimalMeshCollider.sharedMesh = AnimalColliderMesh[Animals[NearestNumber].tTypeNumber];
                 }
                 else
                 {
@@ -2117,17 +2113,17 @@ public class Main : MonoBehaviour {
 			Car[0].cRigidbody.angularVelocity = Vector3.zero;
 			// The player is 1st if it has passed at least as many checkpoints as the rival; a tie
 			// goes to the player.
-			string an = (Car[0].CarPassedCheckPointsCount >= Car[1].CarPassedCheckPointsCount) ? "1" : "2";
-            FinishTextLine[0] = "You came in " + an + " Place";
+			string Place = (Car[0].CarPassedCheckPointsCount >= Car[1].CarPassedCheckPointsCount) ? "1" : "2";
+            FinishTextLine[0] = "You came in " + Place + " Place";
 			
             InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[0], FinishTextLine[0], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
 			
             int CarPassedSecondsInt = GetSeconds(Car[0].CarPassedSeconds);
             int CarPassedMinutesInt = GetMinutes(Car[0].CarPassedSeconds);
-            string CarPassedSecondsIntB = CarPassedSecondsInt.ToString();
-            if (CarPassedSecondsInt < 10) { CarPassedSecondsIntB = "0" + CarPassedSecondsIntB; }
+            string CarPassedSecondsText = CarPassedSecondsInt.ToString();
+            if (CarPassedSecondsInt < 10) { CarPassedSecondsText = "0" + CarPassedSecondsText; }
 			
-            FinishTextLine[1] = "Your time was " + CarPassedMinutesInt.ToString() + ":" + CarPassedSecondsIntB;
+            FinishTextLine[1] = "Your time was " + CarPassedMinutesInt.ToString() + ":" + CarPassedSecondsText;
             InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[1], FinishTextLine[1], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
 			
 			// A new best is saved at once, so it survives the app being closed.
@@ -2158,9 +2154,9 @@ public class Main : MonoBehaviour {
                 {
                     if (Car[CarNumber].CarNextCheckPoint == -1 || Vector3.Distance(Car[CarNumber].cTransform.position, RaceSplineMiddlePoints[Car[CarNumber].CarNextCheckPoint]) < CarCheckPointDistance)
                     {
-                        int cnh = GetNextRaceSplinePoint(CarNumber, CheckpointsApproximityStep);
+                        int NextCheckPoint = GetNextRaceSplinePoint(CarNumber, CheckpointsApproximityStep);
                         Car[CarNumber].CarPassedCheckPointsCount += 1;
-                        Car[CarNumber].CarNextCheckPoint = cnh;
+                        Car[CarNumber].CarNextCheckPoint = NextCheckPoint;
                         Car[CarNumber].CarNextRaceHeightedSplinePoint = GetVector3WithTerrainHeight(RaceSplineMiddlePoints[Car[CarNumber].CarNextCheckPoint], Car0OriginalBounds.size.y * 0.5f);
                     }
                     if (Vector3.Distance(Car[0].cTransform.position, Car[CarNumber].cTransform.position) < CarWaitDistance || Car[CarNumber].CarNextCheckPoint < Car[0].CarNextCheckPoint)
@@ -2185,12 +2181,12 @@ public class Main : MonoBehaviour {
                 {
                     if (Car[CarNumber].CarNextCheckPoint == -1 || Vector3.Distance(Car[CarNumber].cTransform.position, RaceSplineMiddlePoints[Car[CarNumber].CarNextCheckPoint]) < CarCheckPointDistance)
                     {
-                        int cnh = GetNextRaceSplinePoint(CarNumber, CheckpointsApproximityStep);
+                        int NextCheckPoint = GetNextRaceSplinePoint(CarNumber, CheckpointsApproximityStep);
                         // The first pick from -1 is not a leg actually driven, so it adds no
                         // length.
                         if (Car[CarNumber].CarPassedCheckPointsCount != -1)
                         {
-                            Car[CarNumber].CarPassedCheckPointsLength += Vector3.Distance(RaceSplineMiddlePoints[Car[CarNumber].CarNextCheckPoint], RaceSplineMiddlePoints[cnh]);
+                            Car[CarNumber].CarPassedCheckPointsLength += Vector3.Distance(RaceSplineMiddlePoints[Car[CarNumber].CarNextCheckPoint], RaceSplineMiddlePoints[NextCheckPoint]);
                         }
                         Car[CarNumber].CarPassedCheckPointsCount += 1;
                         UpdateCarPassedCheckPointsCountText(CarNumber);
@@ -2213,8 +2209,8 @@ public class Main : MonoBehaviour {
                         }
                         HideFarRaceSplineVertices(CarNumber);
                         HideFlagIfFarFromFinishCheckPoint(CarNumber);
-                        Car[CarNumber].CarNextCheckPoint = cnh;
-                        Car[CarNumber].CarNextCheckPointTransform.position = RaceSplineMiddlePoints[cnh];
+                        Car[CarNumber].CarNextCheckPoint = NextCheckPoint;
+                        Car[CarNumber].CarNextCheckPointTransform.position = RaceSplineMiddlePoints[NextCheckPoint];
                     }
                 }
 
@@ -2311,9 +2307,9 @@ public class Main : MonoBehaviour {
         CarTimerTextPlane.tPlane.gameObject.SetActive(CurrentScreen == MenuScreens.Race);
         if (CarTimerTextPlane.tPlane.gameObject.activeSelf)
         {
-            float b = SymbolHeight * 0.5f;
+            float HalfSymbolHeight = SymbolHeight * 0.5f;
             // Each upper-left line sits half a symbol height lower than the one above.
-            CarTimerTextPlane.tPosition = new Vector2((CarTimerTextPlane.tSize * 0.5f) + InterfaceOffset, 1f - ((CarTimerTextPlane.tSize * 0.5f) + InterfaceOffset + b) * ResolutionAspect);
+            CarTimerTextPlane.tPosition = new Vector2((CarTimerTextPlane.tSize * 0.5f) + InterfaceOffset, 1f - ((CarTimerTextPlane.tSize * 0.5f) + InterfaceOffset + HalfSymbolHeight) * ResolutionAspect);
             InterfaceHelpers.UpdateInterfaceTextPlane(CarTimerTextPlane, CarTimerTextPlane.tPosition, new Vector2(CarTimerTextPlane.tSize, CarTimerTextPlane.tSize * ResolutionAspect));
         }
 	}
@@ -2323,8 +2319,8 @@ public class Main : MonoBehaviour {
         TrackNumberTextPlane.tPlane.gameObject.SetActive(CurrentScreen == MenuScreens.Race);
         if (TrackNumberTextPlane.tPlane.gameObject.activeSelf)
         {
-            float c = SymbolHeight * 0.5f;
-            TrackNumberTextPlane.tPosition = new Vector2((TrackNumberTextPlane.tSize * 0.5f) + InterfaceOffset, 1f - ((TrackNumberTextPlane.tSize * 0.5f) + InterfaceOffset + c * 2f) * ResolutionAspect);
+            float HalfSymbolHeight = SymbolHeight * 0.5f;
+            TrackNumberTextPlane.tPosition = new Vector2((TrackNumberTextPlane.tSize * 0.5f) + InterfaceOffset, 1f - ((TrackNumberTextPlane.tSize * 0.5f) + InterfaceOffset + HalfSymbolHeight * 2f) * ResolutionAspect);
             InterfaceHelpers.UpdateInterfaceTextPlane(TrackNumberTextPlane, TrackNumberTextPlane.tPosition, new Vector2(TrackNumberTextPlane.tSize, TrackNumberTextPlane.tSize * ResolutionAspect));
         }
 	}
@@ -2544,13 +2540,11 @@ public class Main : MonoBehaviour {
 				LeftButtonTime = 0f;
 				if(CurrentScreen == MenuScreens.CarChoosing)
 				{
-					int gg = Car0MaterialNumber - 1;
-					UpdateCarChoosingCarMaterialNumber(gg);
+					UpdateCarChoosingCarMaterialNumber(Car0MaterialNumber - 1);
 				}
 				else if(CurrentScreen == MenuScreens.RaceChoosing)
 				{
-					int gh = Seed - 1;
-					UpdateRaceChoosingSeedNumber(gh);
+					UpdateRaceChoosingSeedNumber(Seed - 1);
 				}
 			}
 			else if(CurrentPressing)
@@ -2561,13 +2555,11 @@ public class Main : MonoBehaviour {
 					LeftButtonTime = 0f;
 					if(CurrentScreen == MenuScreens.CarChoosing)
 					{
-						int gg = Car0MaterialNumber - 1;
-						UpdateCarChoosingCarMaterialNumber(gg);
+						UpdateCarChoosingCarMaterialNumber(Car0MaterialNumber - 1);
 					}
 					else
 					{
-						int gh = Seed - 1;
-						UpdateRaceChoosingSeedNumber(gh);
+						UpdateRaceChoosingSeedNumber(Seed - 1);
 					}
 				}
 			}
@@ -2592,13 +2584,11 @@ public class Main : MonoBehaviour {
 				RightButtonTime = 0f;
 				if(CurrentScreen == MenuScreens.CarChoosing)
 				{
-					int gg = Car0MaterialNumber + 1;
-					UpdateCarChoosingCarMaterialNumber(gg);
+					UpdateCarChoosingCarMaterialNumber(Car0MaterialNumber + 1);
 				}
 				else if(CurrentScreen == MenuScreens.RaceChoosing)
 				{
-					int gh = Seed + 1;
-					UpdateRaceChoosingSeedNumber(gh);
+					UpdateRaceChoosingSeedNumber(Seed + 1);
 				}
 			}
 			else if(CurrentPressing)
@@ -2609,13 +2599,11 @@ public class Main : MonoBehaviour {
 					RightButtonTime = 0f;
 					if(CurrentScreen == MenuScreens.CarChoosing)
 					{
-						int gg = Car0MaterialNumber + 1;
-						UpdateCarChoosingCarMaterialNumber(gg);
+						UpdateCarChoosingCarMaterialNumber(Car0MaterialNumber + 1);
 					}
 					else
 					{
-						int gh = Seed + 1;
-						UpdateRaceChoosingSeedNumber(gh);
+						UpdateRaceChoosingSeedNumber(Seed + 1);
 					}
 				}
 			}
@@ -2835,13 +2823,13 @@ public class Main : MonoBehaviour {
             if (RaceSplineTransform != null)
             {
                 Car[0].CarPassedSeconds += Time.deltaTime;
-                int crm = (int)Car[0].CarPassedSeconds;
-                if (Helpers.LastNotEqualCurrent<int>(ref Car[0].LastCarSecondsInt, crm))
+                int PassedSecondsInt = (int)Car[0].CarPassedSeconds;
+                if (Helpers.LastNotEqualCurrent<int>(ref Car[0].LastCarSecondsInt, PassedSecondsInt))
                 {
                     int CarPassedSecondsInt = GetSeconds(Car[0].CarPassedSeconds);
-                    string CarPassedSecondsIntB = CarPassedSecondsInt.ToString();
-					if(CarPassedSecondsInt < 10) { CarPassedSecondsIntB = "0" + CarPassedSecondsIntB; }
-                    InterfaceHelpers.UpdateInterfaceTextTexture(CarTimerTextPlane, GetMinutes(Car[0].CarPassedSeconds) + ":" + CarPassedSecondsIntB, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+                    string CarPassedSecondsText = CarPassedSecondsInt.ToString();
+					if(CarPassedSecondsInt < 10) { CarPassedSecondsText = "0" + CarPassedSecondsText; }
+                    InterfaceHelpers.UpdateInterfaceTextTexture(CarTimerTextPlane, GetMinutes(Car[0].CarPassedSeconds) + ":" + CarPassedSecondsText, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
                 }
                 for (int i = 0; i < Car.Count; i++)
                 {
@@ -2862,10 +2850,10 @@ public class Main : MonoBehaviour {
                 if (i == 0)
                 {
                     // w carries the flattening radius for the grass and bush shaders.
-                    Vector4 crm = new Vector4(Car[i].cTransform.position.x, Car[i].cTransform.position.y, Car[i].cTransform.position.z, CarInteractionDistance);
-                    GrassColor1Material.SetVector("_FlatteningPos", crm);
-                    GrassColor2Material.SetVector("_FlatteningPos", crm);
-                    BushMaterial.SetVector("_FlatteningPos", crm);
+                    Vector4 FlatteningPos = new Vector4(Car[i].cTransform.position.x, Car[i].cTransform.position.y, Car[i].cTransform.position.z, CarInteractionDistance);
+                    GrassColor1Material.SetVector("_FlatteningPos", FlatteningPos);
+                    GrassColor2Material.SetVector("_FlatteningPos", FlatteningPos);
+                    BushMaterial.SetVector("_FlatteningPos", FlatteningPos);
                 }
 
                 if (!Car[i].cExternalInput)
@@ -2906,14 +2894,14 @@ public class Main : MonoBehaviour {
         float distanceThresholdLOD1 = ImpostersLodDistance[itn] * 0.5f;
         float distanceThresholdLOD2 = ImpostersLodDistance[itn];
 
-        bool i0 = ImpostersLodHigh[itn] != null;
-        bool i0a = d < distanceThresholdLOD1;
-        bool i1 = (!i0 || i0a == false) && d < distanceThresholdLOD2;
-        bool i2 = d >= distanceThresholdLOD2;
+        bool HasLodHigh = ImpostersLodHigh[itn] != null;
+        bool ShowLodHigh = d < distanceThresholdLOD1;
+        bool ShowLod0 = (!HasLodHigh || ShowLodHigh == false) && d < distanceThresholdLOD2;
+        bool ShowLod1 = d >= distanceThresholdLOD2;
 
-        if(i0) ImpostersLodHigh[itn].SetActive(i0a);
-        ImpostersLod0[itn].SetActive(i1);
-        if(ImpostersLod1[itn] != null) ImpostersLod1[itn].SetActive(i2);
+        if(HasLodHigh) ImpostersLodHigh[itn].SetActive(ShowLodHigh);
+        ImpostersLod0[itn].SetActive(ShowLod0);
+        if(ImpostersLod1[itn] != null) ImpostersLod1[itn].SetActive(ShowLod1);
     }
 
 
@@ -2937,9 +2925,9 @@ public class Main : MonoBehaviour {
 
         if(Load)
         {
-	        GameObject ms = Instantiate(Resources.Load("Meshes/Terrain") as GameObject) as GameObject;
-            mesh = ms.GetComponentInChildren<MeshFilter>().sharedMesh;
-			Destroy(ms);
+	        GameObject TerrainObject = Instantiate(Resources.Load("Meshes/Terrain") as GameObject) as GameObject;
+            mesh = TerrainObject.GetComponentInChildren<MeshFilter>().sharedMesh;
+			Destroy(TerrainObject);
 	
             gTerrain.GetComponent<MeshFilter>().sharedMesh = mesh;
 		}
@@ -2955,26 +2943,26 @@ public class Main : MonoBehaviour {
 	
 	        float TSq = GetTerrainSquareSize();
 	
-	        float cr = TRs - 1; // cr is 'Can(n)ot Reach' constant
-	        int trCn = TRs - 1;
-	        int tri = TRs + 1;
+	        float LastVertexIndex = TRs - 1;
+	        int CellsPerSide = TRs - 1;
+	        int DiagonalStep = TRs + 1;
 	
-			float pyi = 0f;
+			float Height = 0f;
 	        for (int z = 0; z < TRs; z++)
 	        {
 	            for (int x = 0; x < TRs; x++)
 	            {
 	                int i = z * TRs + x; // vertices index
-	                pyi = UnityEngine.Random.Range(0f, 1f) * TerrainMaxHeight;
-	                v[i] = new Vector3(x * TSq, pyi, z * TSq);
-	                u[i] = new Vector2(x / cr, z / cr);
+	                Height = UnityEngine.Random.Range(0f, 1f) * TerrainMaxHeight;
+	                v[i] = new Vector3(x * TSq, Height, z * TSq);
+	                u[i] = new Vector2(x / LastVertexIndex, z / LastVertexIndex);
 	
-	                if (z < trCn && x < trCn)
+	                if (z < CellsPerSide && x < CellsPerSide)
 	                {
-	                    int i1 = i + tri;
+	                    int i1 = i + DiagonalStep;
 	                    // Six indices per grid cell: two triangles sharing the diagonal from i to
 	                    // i + TRs + 1, clockwise from above so the ground faces up.
-	                    int j = (z * trCn + x) * 6;
+	                    int j = (z * CellsPerSide + x) * 6;
 	                    tr[j] = i;
 	                    tr[j + 1] = i + TRs;
 	                    tr[j + 2] = i1;
@@ -2982,7 +2970,7 @@ public class Main : MonoBehaviour {
 	                    tr[j + 4] = i;
 	                    tr[j + 5] = i1;
 	                }
-	                TerrainBasePointHeight.Add(pyi);
+	                TerrainBasePointHeight.Add(Height);
 	            }
 	        }
 	        mesh.MarkDynamic();
@@ -3000,12 +2988,12 @@ public class Main : MonoBehaviour {
 		
         TerrainMaterial = Resources.Load("Materials/Ground") as Material;
 		// The ground texture repeats every 24 units: 768 / 24 = 32 tiles.
-		float sZ = TerrainSize / 24f;
-        TerrainMaterial.SetTextureScale("_MainTex", new Vector2(sZ, sZ));
+		float TextureTiles = TerrainSize / 24f;
+        TerrainMaterial.SetTextureScale("_MainTex", new Vector2(TextureTiles, TextureTiles));
         TerrainMaterial.color = TerrainColor;
         gTerrain.renderer.sharedMaterial = TerrainMaterial;
 
-        gTerrain.gameObject.layer = TerrainLayerMask;
+        gTerrain.gameObject.layer = TerrainLayer;
         // The mesh spans 0..TerrainSize, so this shift centres the terrain on the origin
         // (-384..384).
         gTerrain.position = new Vector3(-TerrainSizeHalf, 0f, -TerrainSizeHalf);
@@ -3018,10 +3006,10 @@ public class Main : MonoBehaviour {
 	{
         Car[CarNumber].TreeCollider = new GameObject("Car" + CarNumber.ToString() + "_TreeCollider").transform;
         Car[CarNumber].TreeMeshCollider = Car[CarNumber].TreeCollider.gameObject.AddComponent<MeshCollider>();
-        Rigidbody Cr = Car[CarNumber].TreeCollider.gameObject.AddComponent<Rigidbody>();
-        Cr.useGravity = false;
-        Cr.constraints = RigidbodyConstraints.FreezeAll;
-        Cr.isKinematic = true;
+        Rigidbody Rb = Car[CarNumber].TreeCollider.gameObject.AddComponent<Rigidbody>();
+        Rb.useGravity = false;
+        Rb.constraints = RigidbodyConstraints.FreezeAll;
+        Rb.isKinematic = true;
         // Parked outside the terrain until a car comes near a tree.
         Car[CarNumber].TreeCollider.position = new Vector3(TerrainSize, 0f, TerrainSize);
 	}
@@ -3030,10 +3018,10 @@ public class Main : MonoBehaviour {
 	{
         Car[CarNumber].AnimalCollider = new GameObject("Car" + CarNumber.ToString() + "_AnimalCollider").transform;
         Car[CarNumber].AnimalMeshCollider = Car[CarNumber].AnimalCollider.gameObject.AddComponent<MeshCollider>();
-        Rigidbody Cr = Car[CarNumber].AnimalCollider.gameObject.AddComponent<Rigidbody>();
-        Cr.useGravity = false;
-        Cr.constraints = RigidbodyConstraints.FreezeAll;
-        Cr.isKinematic = true;
+        Rigidbody Rb = Car[CarNumber].AnimalCollider.gameObject.AddComponent<Rigidbody>();
+        Rb.useGravity = false;
+        Rb.constraints = RigidbodyConstraints.FreezeAll;
+        Rb.isKinematic = true;
         Car[CarNumber].AnimalCollider.position = new Vector3(TerrainSize, 0f, TerrainSize);
 	}
 	
@@ -3138,12 +3126,12 @@ public class Main : MonoBehaviour {
 	}
     public static void InstantiateTrees() // Trees
     {
-        List<GameObject> Trees1 = new List<GameObject>();
+        List<GameObject> TreePrefabs = new List<GameObject>();
 
-        Trees1.Add(Resources.Load("Prefabs/Imposters/SmallSavannaA_Imposter") as GameObject);
-        Trees1.Add(Resources.Load("Prefabs/Imposters/SmallSavannaB_Imposter") as GameObject);
-        Trees1.Add(Resources.Load("Prefabs/Imposters/TreeAcaciaA_Imposter") as GameObject);
-        Trees1.Add(Resources.Load("Prefabs/Imposters/TreeAcaciaB_Imposter") as GameObject);
+        TreePrefabs.Add(Resources.Load("Prefabs/Imposters/SmallSavannaA_Imposter") as GameObject);
+        TreePrefabs.Add(Resources.Load("Prefabs/Imposters/SmallSavannaB_Imposter") as GameObject);
+        TreePrefabs.Add(Resources.Load("Prefabs/Imposters/TreeAcaciaA_Imposter") as GameObject);
+        TreePrefabs.Add(Resources.Load("Prefabs/Imposters/TreeAcaciaB_Imposter") as GameObject);
 
         TreeBarkMaterial = Resources.Load("Materials/TreeBark") as Material;
 		TreeLeavesMaterial = Resources.Load("Materials/TreeLeaves") as Material;
@@ -3152,7 +3140,7 @@ public class Main : MonoBehaviour {
         TreeLeavesMaterial.SetFloat("WindForce", TreesWindForce);
         TreeLeavesMaterial.SetFloat("FlatteningMultiplier", TreesFlatteningMultiplier);
 		
-		TreeBarkMesh = new Mesh[Trees1.Count];
+		TreeBarkMesh = new Mesh[TreePrefabs.Count];
 		
 		// 768 / 20 = 38.4 unit cells, each with one tree jittered up to a quarter cell along the
 		// diagonal.
@@ -3161,15 +3149,15 @@ public class Main : MonoBehaviour {
 		Vector3 TSH = new Vector3(TerrainSizeHalf, 0f, TerrainSizeHalf); // Смещение терраина
 		
 		TreesTransform = new GameObject("Trees").transform;
-		Bounds[] TreesBounds = new Bounds[Trees1.Count];
-		float[] TreesHeight = new float[Trees1.Count];
+		Bounds[] TreesBounds = new Bounds[TreePrefabs.Count];
+		float[] TreesHeight = new float[TreePrefabs.Count];
 		for (int i = 0; i < TreesRowCount; i++)
 		{
 	        for (int j = 0; j < TreesRowCount; j++)
 	        {
 	            // Случайное дерево
-	            int ns = UnityEngine.Random.Range(0, Trees1.Count);
-	            Transform t = (Instantiate(Trees1[ns]) as GameObject).transform;
+	            int ns = UnityEngine.Random.Range(0, TreePrefabs.Count);
+	            Transform t = (Instantiate(TreePrefabs[ns]) as GameObject).transform;
 				ImpostersClasses ic = ImpostersClasses.Tree1;
 				if(ns == 1) { ic = ImpostersClasses.Tree2; }
 				else if(ns == 2) { ic = ImpostersClasses.Tree3; }
@@ -3183,9 +3171,7 @@ public class Main : MonoBehaviour {
 				}
 	            // Случайное смещение по обеим осям
 	            float rd = UnityEngine.Random.Range(-0.5f, 0.5f) * rq;
-	            float rd1 = rd;
-	            float rd2 = rd;
-	            Vector3 p = new Vector3((j + 0.5f) * q + rd1, 0f, (i + 0.5f) * q + rd2) - TSH;
+	            Vector3 p = new Vector3((j + 0.5f) * q + rd, 0f, (i + 0.5f) * q + rd) - TSH;
 	            float r1 = UnityEngine.Random.Range(0f, 360f);
 				
 	            Trees.Add(new BatchElementClass());
@@ -3220,9 +3206,9 @@ public class Main : MonoBehaviour {
 
     public static void InstantiateBushes()
     {
-        List<GameObject> Bushes1 = new List<GameObject>();
+        List<GameObject> BushPrefabs = new List<GameObject>();
 
-        Bushes1.Add(Resources.Load("Prefabs/Imposters/Bush_Imposter") as GameObject);
+        BushPrefabs.Add(Resources.Load("Prefabs/Imposters/Bush_Imposter") as GameObject);
 		
 		BushMaterial = Resources.Load("Materials/Bush") as Material;
 		
@@ -3235,16 +3221,16 @@ public class Main : MonoBehaviour {
 		Vector3 TSH = new Vector3(TerrainSizeHalf, 0f, TerrainSizeHalf); // Смещение терраина
 		
         BushesTransform = new GameObject("Bushes").transform;
-        Bushes1Transform = new GameObject("Bushes1").transform;
+        Bushes1Transform = new GameObject("BushPrefabs").transform;
         List<Transform> BushesTransforms = new List<Transform>();
-		Bounds[] BushesBounds = new Bounds[Bushes1.Count];
-		float[] BushesHeight = new float[Bushes1.Count];
+		Bounds[] BushesBounds = new Bounds[BushPrefabs.Count];
+		float[] BushesHeight = new float[BushPrefabs.Count];
         for (int i = 0; i < BushesRowCount; i++)
         {
             for (int j = 0; j < BushesRowCount; j++)
             {
                 int ns = 0;
-                Transform t = (Instantiate(Bushes1[ns]) as GameObject).transform;
+                Transform t = (Instantiate(BushPrefabs[ns]) as GameObject).transform;
 				AddImposter(t, BushesLodDistance, ImpostersClasses.Bush, false);
 				if(BushesHeight[ns] <= 0f)
 				{
@@ -3253,9 +3239,7 @@ public class Main : MonoBehaviour {
 				}
                 // Случайное смещение по обеим осям
                 float rd = UnityEngine.Random.Range(-0.5f, 0.5f) * rq;
-                float rd1 = rd;
-                float rd2 = rd;
-                Vector3 p = new Vector3((j + 0.5f) * q + rd1, 0f, (i + 0.5f) * q + rd2) - TSH;
+                Vector3 p = new Vector3((j + 0.5f) * q + rd, 0f, (i + 0.5f) * q + rd) - TSH;
                 float r1 = UnityEngine.Random.Range(0f, 360f);
                 // -0.15 as a height sinks the bush slightly into the ground.
                 SetTransformOnTerrain(t, p, -0.15f, false, true, BushesBounds[ns]);
@@ -3302,24 +3286,22 @@ public class Main : MonoBehaviour {
 
     public static void InstantiateAnimals()
     {
-        List<GameObject> Animals1 = new List<GameObject>();
+        List<GameObject> AnimalPrefabs = new List<GameObject>();
 
-        Animals1.Add(Resources.Load("Prefabs/Imposters/Elephant_Imposter") as GameObject);
-        Animals1.Add(Resources.Load("Prefabs/Imposters/Rhinoceros_Imposter") as GameObject);
+        AnimalPrefabs.Add(Resources.Load("Prefabs/Imposters/Elephant_Imposter") as GameObject);
+        AnimalPrefabs.Add(Resources.Load("Prefabs/Imposters/Rhinoceros_Imposter") as GameObject);
 		
-		AnimalColliderMesh = new Mesh[Animals1.Count];
+		AnimalColliderMesh = new Mesh[AnimalPrefabs.Count];
 		
 		// The mesh property gives each animal type its own collider mesh copy; the temporary
 		// instance is then destroyed.
-		GameObject EG = Instantiate(Animals1[0]) as GameObject;
-		Mesh EGc = EG.GetComponentInChildren<MeshFilter>().mesh;
-		AnimalColliderMesh[0] = EGc;
-		Destroy(EG);
+		GameObject ElephantObject = Instantiate(AnimalPrefabs[0]) as GameObject;
+		AnimalColliderMesh[0] = ElephantObject.GetComponentInChildren<MeshFilter>().mesh;
+		Destroy(ElephantObject);
 		
-		GameObject EG1 = Instantiate(Animals1[1]) as GameObject;
-		Mesh EGc1 = EG1.GetComponentInChildren<MeshFilter>().mesh;
-		AnimalColliderMesh[1] = EGc1;
-		Destroy(EG1);
+		GameObject RhinocerosObject = Instantiate(AnimalPrefabs[1]) as GameObject;
+		AnimalColliderMesh[1] = RhinocerosObject.GetComponentInChildren<MeshFilter>().mesh;
+		Destroy(RhinocerosObject);
 		
 		float q = (float)TerrainSize / AnimalsRowCount; // Шаг расстановки
 		float rq = q * 0.5f; // Подстроечный шаг
@@ -3328,14 +3310,14 @@ public class Main : MonoBehaviour {
 		AnimalsTransform = new GameObject("Animals").transform;
         List<Transform> ElephantsTransforms = new List<Transform>();
         List<Transform> RhinocerosTransforms = new List<Transform>();
-		float[] AnimalsHeight = new float[Animals1.Count];
+		float[] AnimalsHeight = new float[AnimalPrefabs.Count];
         for (int i = 0; i < AnimalsRowCount; i++)
         {
             for (int j = 0; j < AnimalsRowCount; j++)
             {
                 // Случайное животное
-                int ns = UnityEngine.Random.Range(0, Animals1.Count);
-                Transform t = (Instantiate(Animals1[ns]) as GameObject).transform;
+                int ns = UnityEngine.Random.Range(0, AnimalPrefabs.Count);
+                Transform t = (Instantiate(AnimalPrefabs[ns]) as GameObject).transform;
 				AddImposter(t, AnimalsLodDistance, (ns == 0) ? ImpostersClasses.Elephant : ImpostersClasses.Rhinoceros, true);
                 if (ns == 0)
                 {
@@ -3400,31 +3382,29 @@ public class Main : MonoBehaviour {
                 }
 				if(AnimalsHeight[ns] <= 0f)
 				{
-					Bounds tHeight = t.GetComponentInChildren<Renderer>().bounds;
-					AnimalsHeight[ns] = tHeight.size.y;
+					Bounds tBounds = t.GetComponentInChildren<Renderer>().bounds;
+					AnimalsHeight[ns] = tBounds.size.y;
                 }
                 // Случайное смещение по обеим осям
                 float rd = UnityEngine.Random.Range(-0.5f, 0.5f) * rq;
-                float rd1 = rd;
-                float rd2 = rd;
-                Vector3 p = new Vector3((j + 0.5f) * q + rd1, 0f, (i + 0.5f) * q + rd2) - TSH;
+                Vector3 p = new Vector3((j + 0.5f) * q + rd, 0f, (i + 0.5f) * q + rd) - TSH;
                 float r1 = UnityEngine.Random.Range(0f, 360f);
 				
                 Animals.Add(new BatchElementClass());
                 Animals[Animals.Count - 1].tTransform = ImpostersLod0[ImpostersLod0.Count - 1].transform;
 				Animals[Animals.Count - 1].tHeight = AnimalsHeight[ns];
 					
-                SetTransformOnTerrain(t.transform, p, Animals[Animals.Count - 1].tHeight, true, true);
+                SetTransformOnTerrain(t, p, Animals[Animals.Count - 1].tHeight, true, true);
 					
 				Animals[Animals.Count - 1].tTypeNumber = ns;
 				Animals[Animals.Count - 1].SquareNumber = GetSquareNumber(p);
 					
 				t.Rotate(Vector3.up, r1, Space.Self);
 				
-				if (ns == 0) { ElephantsTransforms.Add(t.transform); }
-                else { RhinocerosTransforms.Add(t.transform); }
+				if (ns == 0) { ElephantsTransforms.Add(t); }
+                else { RhinocerosTransforms.Add(t); }
 
-                t.transform.parent = AnimalsTransform;
+                t.parent = AnimalsTransform;
             }
         }
     }
@@ -3447,19 +3427,13 @@ public class Main : MonoBehaviour {
     }
     public static Quaternion GetTerrainRaycastHitRotationAtPoint(RaycastHit hit)
     {
-        Quaternion q = Quaternion.FromToRotation(Vector3.up, hit.normal);
-
-        return q;
+        return Quaternion.FromToRotation(Vector3.up, hit.normal);
     }
     public static float GetTerrainHeightAtPoint(Vector3 p)
     {
-        float v = 0f;
-
         RaycastHit hit = GetTerrainRaycastHitAtPoint(p);
 
-        v = GetTerrainHeightAtPoint(hit);
-
-        return v;
+        return GetTerrainHeightAtPoint(hit);
     }
     public static float GetTerrainHeightAtPoint(RaycastHit hit)
     {
@@ -3482,14 +3456,12 @@ public class Main : MonoBehaviour {
     /// </summary>
     public static int GetSquareNumber(Vector3 p)
     {
-        int sn = -1;
         Vector3 TSH = new Vector3(TerrainSizeHalf, 0f, TerrainSizeHalf);
-        Vector3 Tx = p + TSH;
-        float SquareSize1 = GetSquareSize();
-        int Square1 = (int)Mathf.FloorToInt(Helpers.FracInverted(Tx.x, SquareSize1) / SquareSize1);
-        int Square2 = (int)Mathf.FloorToInt(Helpers.FracInverted(Tx.z, SquareSize1) / SquareSize1);
-        sn = Square2 * SectorsResolution + Square1;
-        return sn;
+        Vector3 FromCorner = p + TSH;
+        float SquareSize = GetSquareSize();
+        int SquareX = Mathf.FloorToInt(Helpers.FracInverted(FromCorner.x, SquareSize) / SquareSize);
+        int SquareZ = Mathf.FloorToInt(Helpers.FracInverted(FromCorner.z, SquareSize) / SquareSize);
+        return SquareZ * SectorsResolution + SquareX;
     }
     public static int GetSquareXNumber(int n)
     {
@@ -3506,12 +3478,11 @@ public class Main : MonoBehaviour {
     public static Vector3 GetSquareCenter(int n)
     {
         Vector3 TSH = new Vector3(TerrainSizeHalf, 0f, TerrainSizeHalf);
-        int sr1 = GetSquareXNumber(n);
-        int sr2 = GetSquareZNumber(n);
-        float SquareSize1 = GetSquareSize();
-        float c = ((sr1 + 0.5f) * SquareSize1);
-        float c1 = ((sr2 + 0.5f) * SquareSize1);
-        Vector3 Ctr = new Vector3(c, 0f, c1) - TSH;
-        return Ctr;
+        int SquareX = GetSquareXNumber(n);
+        int SquareZ = GetSquareZNumber(n);
+        float SquareSize = GetSquareSize();
+        float x = ((SquareX + 0.5f) * SquareSize);
+        float z = ((SquareZ + 0.5f) * SquareSize);
+        return new Vector3(x, 0f, z) - TSH;
     }
 }
