@@ -520,8 +520,8 @@ public class Main : MonoBehaviour {
 
     void UpdatePlatformVariables()
     {
-        PlatformAndroid = (Application.platform == RuntimePlatform.Android) ? true : false;
-        PlatformIOS = (Application.platform == RuntimePlatform.IPhonePlayer) ? true : false;
+        PlatformAndroid = Application.platform == RuntimePlatform.Android;
+        PlatformIOS = Application.platform == RuntimePlatform.IPhonePlayer;
     }
 
 	void UpdateResolutionAspect()
@@ -781,7 +781,7 @@ public class Main : MonoBehaviour {
 			Destroy(BaseGrassBatch1);
 		}
 		
-        GameObject GrassBatch = Instantiate(Resources.Load("Prefabs/Imposters/GrassBatch_Imposter") as GameObject) as GameObject;
+        GameObject GrassBatch = Instantiate(Resources.Load("Prefabs/Imposters/GrassBatch_Imposter")) as GameObject;
 		Material Grass1Material = Instantiate(GrassBatch.transform.GetChild(1).renderer.material) as Material; // (Color)
         Grass1Material.color = GrassColor1 * 0.5f;
 		Material Grass2Material = Instantiate(GrassBatch.transform.GetChild(1).renderer.material) as Material; // (Color)
@@ -1437,7 +1437,7 @@ public class Main : MonoBehaviour {
 		SunLight.transform.eulerAngles = new Vector3(75f, 0f, 0f);
         Light l = SunLight.AddComponent<Light>();
 		l.type = LightType.Directional;
-		l.color = new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f);
+		l.color = Color.white;
 		l.intensity = 0.5f;
 		l.shadows = LightShadows.None;
 		l.cullingMask = ~(1 << LayerMask.NameToLayer("Interface"));
@@ -1553,8 +1553,8 @@ public class Main : MonoBehaviour {
 	        InstantiateRaceSpline();
             CalculateCheckPointsCount();
             InstructionLine[0] = "The Track has " + CheckPointsCount.ToString() + " Checkpoints";
-            InterfaceHelpers.UpdateInterfaceTextTexture(InstructionLineTextPlane[0], InstructionLine[0], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
-            InterfaceHelpers.UpdateInterfaceTextTexture(CheckpointsCountTextPlane, "/" + CheckPointsCount.ToString(), new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+            InterfaceHelpers.UpdateInterfaceTextTexture(InstructionLineTextPlane[0], InstructionLine[0], Color.white);
+            InterfaceHelpers.UpdateInterfaceTextTexture(CheckpointsCountTextPlane, "/" + CheckPointsCount.ToString(), Color.white);
             CheckpointsCountTextPlane.tPlane.parent = CheckpointsWordTextPlane.tPlane;
             FinishFlag.position = GetVector3WithTerrainHeight(RaceSplineMiddlePoints[RaceSplineMiddlePoints.Count - 1], FinishFlagHeight * 0.5f);
 		}
@@ -1623,7 +1623,7 @@ public class Main : MonoBehaviour {
             InstructionLineTextPlane.Add(new TextPlane());
             InstructionLineTextPlane[i].tResolution = 1024;
             InstructionLineTextPlane[i].textAnchor = TextAnchor.MiddleCenter;
-            InstructionLineTextPlane[i].tPlane = InterfaceHelpers.InstantiateInterfaceText("InstructionLine" + i.ToString(), InstructionLine[i], InstructionLineTextPlane[i], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+            InstructionLineTextPlane[i].tPlane = InterfaceHelpers.InstantiateInterfaceText("InstructionLine" + i.ToString(), InstructionLine[i], InstructionLineTextPlane[i], Color.white);
             InstructionLineTextPlanePosition.Add(Vector2.zero);
         }
 		
@@ -1633,7 +1633,7 @@ public class Main : MonoBehaviour {
             FinishTextLineTextPlane.Add(new TextPlane());
             FinishTextLineTextPlane[i].tResolution = 512;
             FinishTextLineTextPlane[i].textAnchor = TextAnchor.MiddleCenter;
-            FinishTextLineTextPlane[i].tPlane = InterfaceHelpers.InstantiateInterfaceText("FinishTextLine" + i.ToString(), FinishTextLine[i], FinishTextLineTextPlane[i], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+            FinishTextLineTextPlane[i].tPlane = InterfaceHelpers.InstantiateInterfaceText("FinishTextLine" + i.ToString(), FinishTextLine[i], FinishTextLineTextPlane[i], Color.white);
             FinishTextLineTextPlanePosition.Add(Vector2.zero);
         }
         
@@ -1661,36 +1661,36 @@ public class Main : MonoBehaviour {
         
         
         SeedTextPlane.textAnchor = TextAnchor.MiddleCenter;
-        SeedTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("SeedText", (Seed + 1).ToString(), SeedTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        SeedTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("SeedText", (Seed + 1).ToString(), SeedTextPlane, Color.white);
 		
         CheckpointsWordTextPlane.textAnchor = TextAnchor.UpperLeft;
-        CheckpointsWordTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CheckpointsWordText", "Checkpoints", CheckpointsWordTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        CheckpointsWordTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CheckpointsWordText", "Checkpoints", CheckpointsWordTextPlane, Color.white);
 		
         CarCheckpointsCountTextPlane.textAnchor = TextAnchor.UpperRight;
-        CarCheckpointsCountTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CarCheckpointsCountText", string.Empty, CarCheckpointsCountTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        CarCheckpointsCountTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CarCheckpointsCountText", string.Empty, CarCheckpointsCountTextPlane, Color.white);
         CarCheckpointsCountTextPlane.tPlane.parent = CheckpointsWordTextPlane.tPlane;
 		
         CheckpointsCountTextPlane.textAnchor = TextAnchor.UpperLeft;
-        CheckpointsCountTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CheckpointsCountText", string.Empty, CheckpointsCountTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        CheckpointsCountTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CheckpointsCountText", string.Empty, CheckpointsCountTextPlane, Color.white);
         CheckpointsCountTextPlane.tPlane.parent = CheckpointsWordTextPlane.tPlane;
 		
         CarTimerTextPlane.textAnchor = TextAnchor.UpperLeft;
-        CarTimerTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CarTimerText", "0:00", CarTimerTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        CarTimerTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CarTimerText", "0:00", CarTimerTextPlane, Color.white);
 		
         TrackNumberTextPlane.textAnchor = TextAnchor.UpperLeft;
-        TrackNumberTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("TrackNumberText", "Track " + (Seed + 1).ToString(), TrackNumberTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        TrackNumberTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("TrackNumberText", "Track " + (Seed + 1).ToString(), TrackNumberTextPlane, Color.white);
 		
 		CarChooseTextPlane.textAnchor = TextAnchor.UpperLeft;
-        CarChooseTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CarChooseText", "Choose your car", CarChooseTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        CarChooseTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("CarChooseText", "Choose your car", CarChooseTextPlane, Color.white);
         
         RaceChooseTextPlane.textAnchor = TextAnchor.UpperLeft;
-        RaceChooseTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("RaceChooseText", "Choose your course", RaceChooseTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        RaceChooseTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("RaceChooseText", "Choose your course", RaceChooseTextPlane, Color.white);
         
         GoProTextPlane.textAnchor = TextAnchor.MiddleCenter;
-        GoProTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("GoProText", "Go Pro", GoProTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        GoProTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("GoProText", "Go Pro", GoProTextPlane, Color.white);
         
         GoTextPlane.textAnchor = TextAnchor.MiddleCenter;
-        GoTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("GoText", "Go", GoTextPlane, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        GoTextPlane.tPlane = InterfaceHelpers.InstantiateInterfaceText("GoText", "Go", GoTextPlane, Color.white);
 
         TouchControl.InstantiateTouchControls();
 		
@@ -1813,8 +1813,8 @@ public class Main : MonoBehaviour {
         TerrainLayer = LayerMask.NameToLayer("Terrain");
         ShadowMaterial = Resources.Load("Materials/Shadow") as Material;
 		
-		SkyTransform = (Instantiate(Resources.Load("Prefabs/SkyboxMesh") as GameObject) as GameObject).transform;
-		SkyTransform.localScale = new Vector3(1f, 1f, 1f) * (float)TerrainSize * 3f;
+		SkyTransform = (Instantiate(Resources.Load("Prefabs/SkyboxMesh")) as GameObject).transform;
+		SkyTransform.localScale = new Vector3(1f, 1f, 1f) * TerrainSize * 3f;
 		
         if (FreeVersion)
         {
@@ -1824,7 +1824,6 @@ public class Main : MonoBehaviour {
 
         InstantiateTerrain(true);
 		
-		// Render setup 2
 		InstantiateGrass();
 		
 		
@@ -1869,14 +1868,13 @@ public class Main : MonoBehaviour {
 		
 		SetupCamera();
         
-        // Race setup 2
 		RaceSplineMaterial = Resources.Load("Materials/RaceSpline") as Material;
 
         RaceSplineThickness = Car0OriginalBounds.size.x;
 
         SetCarToMainMenu(true);
 		
-		Skidmarks = (Instantiate(Resources.Load("Prefabs/Skidmarks") as GameObject) as GameObject).transform;
+		Skidmarks = (Instantiate(Resources.Load("Prefabs/Skidmarks")) as GameObject).transform;
 		
 		UpdateResolutionAspect();
 		
@@ -2047,7 +2045,7 @@ public class Main : MonoBehaviour {
 	
 	void UpdateCarPassedCheckPointsCountText(int CarNumber)
 	{
-        InterfaceHelpers.UpdateInterfaceTextTexture(CarCheckpointsCountTextPlane, Car[CarNumber].CarPassedCheckPointsCount.ToString(), new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        InterfaceHelpers.UpdateInterfaceTextTexture(CarCheckpointsCountTextPlane, Car[CarNumber].CarPassedCheckPointsCount.ToString(), Color.white);
 	}
 
     public static void HideFlagIfFarFromFinishCheckPoint(int CarNumber)
@@ -2116,7 +2114,7 @@ public class Main : MonoBehaviour {
 			string Place = (Car[0].CarPassedCheckPointsCount >= Car[1].CarPassedCheckPointsCount) ? "1" : "2";
             FinishTextLine[0] = "You came in " + Place + " Place";
 			
-            InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[0], FinishTextLine[0], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+            InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[0], FinishTextLine[0], Color.white);
 			
             int CarPassedSecondsInt = GetSeconds(Car[0].CarPassedSeconds);
             int CarPassedMinutesInt = GetMinutes(Car[0].CarPassedSeconds);
@@ -2124,7 +2122,7 @@ public class Main : MonoBehaviour {
             if (CarPassedSecondsInt < 10) { CarPassedSecondsText = "0" + CarPassedSecondsText; }
 			
             FinishTextLine[1] = "Your time was " + CarPassedMinutesInt.ToString() + ":" + CarPassedSecondsText;
-            InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[1], FinishTextLine[1], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+            InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[1], FinishTextLine[1], Color.white);
 			
 			// A new best is saved at once, so it survives the app being closed.
 			if(Car[0].CarPassedSeconds < PlayerTime[Seed])
@@ -2134,7 +2132,7 @@ public class Main : MonoBehaviour {
 			}
 
             FinishTextLine[2] = "Best Time:" + GetMinutes(PlayerTime[Seed]) + ":" + GetSeconds(PlayerTime[Seed]);
-            InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[2], FinishTextLine[2], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+            InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[2], FinishTextLine[2], Color.white);
 		}
 	}
 
@@ -2167,7 +2165,7 @@ public class Main : MonoBehaviour {
                         float carSpeedMultiplier = 0.36f;
                         float CarMaxSpeed = Car[0].cControl.maxSpeed * Car[0].cControl.motorForceFactor * carSpeedMultiplier;
                         Car[CarNumber].Speed = Helpers.SlowlySetBase(Car[CarNumber].Speed, CarMaxSpeed, CarMaxSpeed * Time.deltaTime / 5f);
-                        Car[CarNumber].CarTargetPositionY = Mathf.MoveTowards(Car[CarNumber].CarTargetPositionY, GetTerrainHeightAtPoint(Car[CarNumber].cTransform.position) - (-(Car0OriginalBounds.size.y * 0.5f)), Car[CarNumber].Speed * Time.deltaTime);
+                        Car[CarNumber].CarTargetPositionY = Mathf.MoveTowards(Car[CarNumber].CarTargetPositionY, GetTerrainHeightAtPoint(Car[CarNumber].cTransform.position) + Car0OriginalBounds.size.y * 0.5f, Car[CarNumber].Speed * Time.deltaTime);
                         Car[CarNumber].cTransform.position = Vector3.MoveTowards(new Vector3(Car[CarNumber].cTransform.position.x, Car[CarNumber].CarTargetPositionY, Car[CarNumber].cTransform.position.z), Car[CarNumber].CarNextRaceHeightedSplinePoint, Car[CarNumber].Speed * Time.deltaTime);
                     }
                 }
@@ -2491,7 +2489,7 @@ public class Main : MonoBehaviour {
 		if(PlayerTime[Seed] != Mathf.Infinity)
 		{
             FinishTextLine[2] = "Best Time:" + GetMinutes(PlayerTime[Seed]) + ":" + GetSeconds(PlayerTime[Seed]);
-			InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[2], FinishTextLine[2], new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+			InterfaceHelpers.UpdateInterfaceTextTexture(FinishTextLineTextPlane[2], FinishTextLine[2], Color.white);
 		}
 	}
 	
@@ -2509,10 +2507,10 @@ public class Main : MonoBehaviour {
 		else if(n >= SeedsCount) { n = 0; }
 		
 		Seed = n;
-        InterfaceHelpers.UpdateInterfaceTextTexture(SeedTextPlane, (Seed + 1).ToString(), new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        InterfaceHelpers.UpdateInterfaceTextTexture(SeedTextPlane, (Seed + 1).ToString(), Color.white);
 		ShowBestPlayerTimeInRaceChoosingMenu();
 		
-        InterfaceHelpers.UpdateInterfaceTextTexture(TrackNumberTextPlane, "Track " + (Seed + 1).ToString(), new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+        InterfaceHelpers.UpdateInterfaceTextTexture(TrackNumberTextPlane, "Track " + (Seed + 1).ToString(), Color.white);
 	}
 	
 	void UpdateCarChoosingCarMaterialNumber(int n)
@@ -2829,7 +2827,7 @@ public class Main : MonoBehaviour {
                     int CarPassedSecondsInt = GetSeconds(Car[0].CarPassedSeconds);
                     string CarPassedSecondsText = CarPassedSecondsInt.ToString();
 					if(CarPassedSecondsInt < 10) { CarPassedSecondsText = "0" + CarPassedSecondsText; }
-                    InterfaceHelpers.UpdateInterfaceTextTexture(CarTimerTextPlane, GetMinutes(Car[0].CarPassedSeconds) + ":" + CarPassedSecondsText, new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f));
+                    InterfaceHelpers.UpdateInterfaceTextTexture(CarTimerTextPlane, GetMinutes(Car[0].CarPassedSeconds) + ":" + CarPassedSecondsText, Color.white);
                 }
                 for (int i = 0; i < Car.Count; i++)
                 {
@@ -2896,7 +2894,7 @@ public class Main : MonoBehaviour {
 
         bool HasLodHigh = ImpostersLodHigh[itn] != null;
         bool ShowLodHigh = d < distanceThresholdLOD1;
-        bool ShowLod0 = (!HasLodHigh || ShowLodHigh == false) && d < distanceThresholdLOD2;
+        bool ShowLod0 = (!HasLodHigh || !ShowLodHigh) && d < distanceThresholdLOD2;
         bool ShowLod1 = d >= distanceThresholdLOD2;
 
         if(HasLodHigh) ImpostersLodHigh[itn].SetActive(ShowLodHigh);
@@ -2925,7 +2923,7 @@ public class Main : MonoBehaviour {
 
         if(Load)
         {
-	        GameObject TerrainObject = Instantiate(Resources.Load("Meshes/Terrain") as GameObject) as GameObject;
+	        GameObject TerrainObject = Instantiate(Resources.Load("Meshes/Terrain")) as GameObject;
             mesh = TerrainObject.GetComponentInChildren<MeshFilter>().sharedMesh;
 			Destroy(TerrainObject);
 	
